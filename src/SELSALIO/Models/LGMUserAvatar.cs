@@ -1,0 +1,7 @@
+namespace SELSALIO.Models
+{
+	public class LGMUserAvatar : LGMObject
+	{
+		public LGMUserAvatar( ) {}
+	}
+}
