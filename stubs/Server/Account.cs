@@ -1,0 +1,29 @@
+// Stand-in for the game's server: a player's account, kept in memory for the process's life.
+using System.Xml.Linq;
+
+class Account
+{
+    public static readonly List<Account> All = new();
+
+    public int Id;
+    public string Kind, Login, Password, Nick, Quick, Gcid, Secret, Social, SocId;
+    public DateTime Registered = DateTime.UtcNow;
+    public long Balance = 100000;
+
+    public static Account Find(Predicate<Account> match) => All.Find(match);
+
+    public static Account Create(string kind, string nick)
+    {
+        var a = new Account { Id = All.Count + 1, Kind = kind };
+        a.Nick = nick ?? kind + a.Id;
+        All.Add(a);
+        return a;
+    }
+
+    // The user block of the logon, register and profile load answers (protocol.md §4.1).
+    public XElement Block() => Xml.El("user", ("id", Id), ("login", Xml.Enc(Login)), ("password", Xml.Enc(Password)),
+        ("nick", Xml.Enc(Nick)), ("register", Registered.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)), ("gender", 1),
+        ("birthday", ""), ("avatar", 0), ("color", "FFFFFF"), ("status", 0), ("rating", 0),
+        ("language", 0), ("place_language", 0), ("country", 0), ("place_country", 0),
+        ("place_city", 0), ("place_city_ru", ""), ("place_city_en", ""));
+}

@@ -1,0 +1,114 @@
+// Stand-in for the game's server: the packet dispatcher (protocol.md §2, §6.2) shared by the socket, /proxy and /session/query.
+using System.Xml.Linq;
+using static Xml;
+
+delegate XElement Handler(Session s, XElement cmd);
+
+static class Dispatcher
+{
+    // path -> handler; s is the session named by the pack (null if none). Later paths are added here.
+    public static readonly Dictionary<string, Handler> Paths = new()
+    {
+        ["/session/user/register"] = Register,
+        ["/session/user/logon"] = Logon,
+        ["/session/user/logout"] = Logout,
+        ["/session/user/wake"] = Wake,
+        ["/session/query"] = Query,
+        ["/session/user/profile/common/load"] = ProfileLoad,
+        ["/bankerfun/balance_get"] = BalanceGet,
+        ["/lobby/point_info"] = PointInfo,
+    };
+
+    public static Session Identify(XElement pack) => Session.Find((string)pack.Attribute("sid"), (string)pack.Attribute("hsh"));
+
+    // One msg_stc answer for every cmd_* element of a pack, in order.
+    public static List<XElement> Answers(XElement pack, Session s, string via) =>
+        pack.Elements().Where(e => e.Name.LocalName.StartsWith("cmd_")).Select(e => Answer(e, s, via)).ToList();
+
+    static XElement Answer(XElement cmd, Session s, string via)
+    {
+        string id = (string)cmd.Attribute("id") ?? "0", path = (string)cmd.Attribute("path") ?? "";
+        XElement r = Paths.TryGetValue(path, out var h) ? h(s, cmd) : Error(ErrUnknownPath);
+        Program.Log($"{via} {cmd.Name} {path} id={id} user={s?.Account.Id} -> {(r.Name == "ok" ? "ok" : "error " + r.Attribute("code")?.Value)}");
+        return new XElement("msg_stc", new XAttribute("id", id), new XAttribute("path", path), r);
+    }
+
+    // Logon answer: a new session for the account (protocol.md §4.1 P1-P6).
+    static XElement Open(Account a, XElement cmd)
+    {
+        var s = new Session { Account = a, Language = A(cmd, "session", "language"), Country = A(cmd, "session", "country"), City = A(cmd, "session", "city") };
+        Session.All.Add(s);
+        return Ok(El("session", ("sid", s.Sid), ("key", s.Key), ("hsh", s.Hsh)), a.Block(),
+            El("location", ("handle", ""), ("room", ""), ("table", "")));
+    }
+
+    static XElement Register(Session _, XElement cmd)
+    {
+        string login = Dec(cmd, "user", "login"), password = Dec(cmd, "user", "password"), nick = Dec(cmd, "user", "nick");
+        if (string.IsNullOrEmpty(login) || string.IsNullOrEmpty(password)) return Error(ErrBadRequest);
+        if (Account.Find(x => x.Login == login) != null) return Error(ErrLoginTaken);
+        var a = Account.Create("galvira", string.IsNullOrEmpty(nick) ? login : nick);
+        a.Login = login;
+        a.Password = password;
+        return Open(a, cmd);
+    }
+
+    static XElement Logon(Session _, XElement cmd)
+    {
+        var u = cmd.Element("user");
+        if (u == null) return Error(ErrBadRequest);
+        string quick = Dec(cmd, "user", "quick"), gcid = Dec(cmd, "user", "gcid"), secret = Dec(cmd, "user", "secret");
+        string login = Dec(cmd, "user", "login"), password = Dec(cmd, "user", "password");
+        Account a;
+        if (u.Attribute("guest") != null) a = Account.Create("guest", null);
+        else if (quick != null && gcid != null)
+            a = Account.Find(x => x.Kind == "gc" && x.Quick == quick && x.Gcid == gcid) ?? Account.Create("gc", null);
+        else if (quick != null) a = Account.Find(x => x.Kind == "quick" && x.Quick == quick) ?? Account.Create("quick", null);
+        else if (secret != null) a = Account.Find(x => x.Secret == secret);
+        else a = Account.Find(x => x.Login != null && x.Login == login && x.Password == password);
+        if (a == null) return Error(ErrLogon);
+        if (a.Kind is "gc" or "quick") { a.Quick = quick; a.Gcid = gcid; }
+        return Open(a, cmd);
+    }
+
+    // Wake and logout name the session by its sid, hsh, key and user id.
+    static Session Named(XElement cmd)
+    {
+        var s = Session.Find(A(cmd, "session", "sid"), A(cmd, "session", "hsh"));
+        return s != null && s.Key == A(cmd, "session", "key") && s.Account.Id.ToString() == A(cmd, "user", "id") ? s : null;
+    }
+
+    static XElement Wake(Session _, XElement cmd) => Named(cmd) != null ? Ok() : Error(ErrSession);
+
+    static XElement Logout(Session _, XElement cmd)
+    {
+        var s = Named(cmd);
+        if (s == null) return Error(ErrSession);
+        Session.All.Remove(s);
+        if (s.Conn != null) s.Conn.Session = null;
+        return Ok();
+    }
+
+    // The poll: answers the batched cmd_cts, then hands over the queued pushes.
+    static XElement Query(Session s, XElement cmd)
+    {
+        if (s == null) return Error(ErrSession);
+        var ok = Ok(Answers(cmd.Element("query") ?? new XElement("query"), s, "query"), s.Pushes);
+        s.Pushes.Clear();
+        return ok;
+    }
+
+    static XElement ProfileLoad(Session s, XElement cmd) => s == null ? Error(ErrSession) : Ok(s.Account.Block());
+
+    // Balance in hundredths, plain decimal (protocol.md §1.10).
+    static XElement BalanceGet(Session s, XElement cmd) => s == null ? Error(ErrSession) : Ok(El("user", ("balance", s.Account.Balance)));
+
+    // "name:count;..." where count = users whose session is in that room.
+    static XElement PointInfo(Session s, XElement cmd)
+    {
+        if (s == null) return Error(ErrSession);
+        var names = (A(cmd, "point", "path") ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries);
+        var info = names.Select(n => n + ":" + Session.All.Where(x => x.Rooms.Contains(n)).Select(x => x.Account).Distinct().Count());
+        return Ok(El("point", ("info", string.Join(";", info))));
+    }
+}

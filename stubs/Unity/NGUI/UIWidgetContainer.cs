@@ -1,0 +1,6 @@
+// Stand-in for NGUI's UIWidgetContainer: base of buttons, grids and tables.
+using UnityEngine;
+
+public abstract class UIWidgetContainer : MonoBehaviour
+{
+}

@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.UI.Graphic (uGUI).
+namespace UnityEngine.UI
+{
+	public abstract class Graphic : MonoBehaviour
+	{
+	}
+}

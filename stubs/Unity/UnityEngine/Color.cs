@@ -1,0 +1,18 @@
+// Stand-in for UnityEngine.Color: RGBA floats 0..1.
+namespace UnityEngine
+{
+	public struct Color
+	{
+		public float r, g, b, a;
+
+		public Color(float r, float g, float b, float a)
+		{
+			this.r = r; this.g = g; this.b = b; this.a = a;
+		}
+
+		public Color(float r, float g, float b) : this(r, g, b, 1) { }
+
+		public static Color black => new Color(0, 0, 0, 1);
+		public static Color white => new Color(1, 1, 1, 1);
+	}
+}
