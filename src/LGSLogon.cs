@@ -73,7 +73,7 @@ public class LGSLogon : LGNavigatorScene
 	public void	onTextEditChange	() 
 	{
 		if (m_navigator.canDoBack()) {
-			if ((find<UIInput>("Login").value.Length > 0) && (find<UIInput>("Password").value.Length > 0)) {
+			if ((find<UIInput>("login").value.Length > 0) && (find<UIInput>("password").value.Length > 0)) {
 				find<UIButton>("Login").isEnabled	= true;
 			} else {
 				find<UIButton>("Login").isEnabled	= false;
@@ -84,7 +84,7 @@ public class LGSLogon : LGNavigatorScene
 	public void	onTextEditBegin	()
 	{		
 		if (m_navigator.canDoBack()) {
-			if ((find<UIInput>("Login").value.Length > 0) && (find<UIInput>("Password").value.Length > 0)) {
+			if ((find<UIInput>("login").value.Length > 0) && (find<UIInput>("password").value.Length > 0)) {
 				find<UIButton>("Login").isEnabled	= true;
 			} else {
 				find<UIButton>("Login").isEnabled	= false;
@@ -100,7 +100,7 @@ public class LGSLogon : LGNavigatorScene
 	public	void	onTextEditEnd	() 
 	{
 		if (m_navigator.canDoBack()) {
-			if ((find<UIInput>("Login").value.Length > 0) && (find<UIInput>("Password").value.Length > 0)) {
+			if ((find<UIInput>("login").value.Length > 0) && (find<UIInput>("password").value.Length > 0)) {
 				find<UIButton>("Login").isEnabled	= true;
 				onLogonTouch();
 			} else {

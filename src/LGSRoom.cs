@@ -385,13 +385,7 @@ public class LGSRoom : LGNavigatorScene
         msg = msg.node(0);
         string cmd = msg.name();
 
-        // table_add is ignored; a table still appears when any other command arrives for an
-        // unknown id, handled below.
-        if (cmd == "table_add")
-        {
-            return;
-        }
-
+        // table_add, like any command but table_del, updates the table or adds it when new.
         LGData table = msg.node(0);
         int id = table.attrInt("id");
         LGMTable tab = m_room.m_tables[id]; // таблица в озу

@@ -60,7 +60,7 @@ public class LGVRoomTableCell : SELSALIO.Views.UI.LGVCollectionCell
         // E.g. 3 of 4 places taken with 2 watchers gives "3/4(2)"; with no watchers just "3/4".
         // The bet goes to the second label.
         m_name.text = m_table.m_placeOccupied.ToString() + "/" + m_table.m_places.Count + ((m_table.m_watchers.Count > 0) ? "(" + m_table.m_watchers.Count.ToString() + ")" : string.Empty);
-        m_count.text = m_table.m_bet.ToString();
+        m_count.text = (m_table.m_bet / 100).ToString();
     }
 
     public override void onSelect()

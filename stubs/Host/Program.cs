@@ -173,7 +173,7 @@ public static class Program
 		foreach (UIInput field in root.GetComponentsInChildren<UIInput>(false))
 			text.Append("  input ").Append(path(root, field.transform)).Append(": ").Append(field.value).Append('\n');
 		foreach (UILabel label in root.GetComponentsInChildren<UILabel>(false))
-			if (!string.IsNullOrEmpty(label.text) && label.GetComponent<UIInput>() == null)
+			if (!string.IsNullOrEmpty(label.text) && label.GetComponents<UIInput>().Length == 0)
 				text.Append("  ").Append(path(root, label.transform)).Append(": ").Append(label.text).Append('\n');
 	}
 

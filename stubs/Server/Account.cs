@@ -9,6 +9,8 @@ class Account
     public string Kind, Login, Password, Nick, Quick, Gcid, Secret, Social, SocId;
     public DateTime Registered = DateTime.UtcNow;
     public long Balance = 100000;
+    public int Gender = 1, Language, Country, Avatar;
+    public string Birthday = "", Color = "FFFFFF";
 
     public static Account Find(Predicate<Account> match) => All.Find(match);
 
@@ -22,8 +24,8 @@ class Account
 
     // The user block of the logon, register and profile load answers (protocol.md §4.1).
     public XElement Block() => Xml.El("user", ("id", Id), ("login", Xml.Enc(Login)), ("password", Xml.Enc(Password)),
-        ("nick", Xml.Enc(Nick)), ("register", Registered.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)), ("gender", 1),
-        ("birthday", ""), ("avatar", 0), ("color", "FFFFFF"), ("status", 0), ("rating", 0),
-        ("language", 0), ("place_language", 0), ("country", 0), ("place_country", 0),
+        ("nick", Xml.Enc(Nick)), ("register", Registered.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)), ("gender", Gender),
+        ("birthday", Birthday), ("avatar", Avatar), ("color", Color), ("status", 0), ("rating", 0),
+        ("language", Language), ("place_language", 0), ("country", Country), ("place_country", 0),
         ("place_city", 0), ("place_city_ru", ""), ("place_city_en", ""));
 }

@@ -33,7 +33,12 @@ class Conn
                 }
         }
         catch (Exception e) { if (e is not IOException) Program.Log($"tcp #{m_n} error {e}"); }
-        lock (Program.Lock) if (Session?.Conn == this) Session.Conn = null;
+        lock (Program.Lock)
+            if (Session?.Conn == this)
+            {
+                Session.Conn = null;
+                Session.Seen = DateTime.UtcNow;
+            }
         Program.Log($"tcp #{m_n} closed");
         m_client.Close();
     }
@@ -66,6 +71,8 @@ class Conn
     public void Send(XElement packet)
     {
         byte[] bytes = Encoding.UTF8.GetBytes(new XElement("pack", packet).ToString(SaveOptions.DisableFormatting) + "\0");
-        try { m_stream.Write(bytes); } catch (IOException) { }
+        try { m_stream.Write(bytes); } catch (Exception) { } // closed: the reader ends the connection
     }
+
+    public void Close() => m_client.Close();
 }

@@ -16,10 +16,25 @@ static class Dispatcher
         ["/session/query"] = Query,
         ["/session/user/profile/common/load"] = ProfileLoad,
         ["/bankerfun/balance_get"] = BalanceGet,
-        ["/lobby/point_info"] = PointInfo,
+        ["/session/user/profile/common/save"] = ProfileSave,
+        ["/lobby/pong"] = Pong,
+        ["/lobby/point_info"] = Lobby.PointInfo,
+        ["/lobby/room_enter"] = Lobby.RoomEnter,
+        ["/lobby/room_info2"] = Lobby.RoomInfo,
+        ["/lobby/room_leave"] = Lobby.RoomLeave,
+        ["/lobby/table_create"] = Lobby.TableCreate,
+        ["/lobby/table_join"] = Lobby.TableJoin,
+        ["/lobby/table_leave"] = Lobby.TableLeave,
+        ["/lobby/lobby_return"] = Lobby.LobbyReturn,
+        ["/table/convention"] = Lobby.TableConvention,
     };
 
-    public static Session Identify(XElement pack) => Session.Find((string)pack.Attribute("sid"), (string)pack.Attribute("hsh"));
+    public static Session Identify(XElement pack)
+    {
+        var s = Session.Find((string)pack.Attribute("sid"), (string)pack.Attribute("hsh"));
+        if (s != null) s.Seen = DateTime.UtcNow;
+        return s;
+    }
 
     // One msg_stc answer for every cmd_* element of a pack, in order.
     public static List<XElement> Answers(XElement pack, Session s, string via) =>
@@ -28,7 +43,9 @@ static class Dispatcher
     static XElement Answer(XElement cmd, Session s, string via)
     {
         string id = (string)cmd.Attribute("id") ?? "0", path = (string)cmd.Attribute("path") ?? "";
-        XElement r = Paths.TryGetValue(path, out var h) ? h(s, cmd) : Error(ErrUnknownPath);
+        XElement r;
+        try { r = Paths.TryGetValue(path, out var h) ? h(s, cmd) : Error(ErrUnknownPath); }
+        catch (Exception e) { r = Error(ErrBadRequest); Program.Log($"{via} {path}: {e.Message}"); }
         Program.Log($"{via} {cmd.Name} {path} id={id} user={s?.Account.Id} -> {(r.Name == "ok" ? "ok" : "error " + r.Attribute("code")?.Value)}");
         return new XElement("msg_stc", new XAttribute("id", id), new XAttribute("path", path), r);
     }
@@ -78,14 +95,19 @@ static class Dispatcher
         return s != null && s.Key == A(cmd, "session", "key") && s.Account.Id.ToString() == A(cmd, "user", "id") ? s : null;
     }
 
-    static XElement Wake(Session _, XElement cmd) => Named(cmd) != null ? Ok() : Error(ErrSession);
+    static XElement Wake(Session _, XElement cmd)
+    {
+        var s = Named(cmd);
+        if (s == null) return Error(ErrSession);
+        s.Seen = DateTime.UtcNow;
+        return Ok();
+    }
 
     static XElement Logout(Session _, XElement cmd)
     {
         var s = Named(cmd);
         if (s == null) return Error(ErrSession);
-        Session.All.Remove(s);
-        if (s.Conn != null) s.Conn.Session = null;
+        s.Drop(false);
         return Ok();
     }
 
@@ -103,12 +125,27 @@ static class Dispatcher
     // Balance in hundredths, plain decimal (protocol.md §1.10).
     static XElement BalanceGet(Session s, XElement cmd) => s == null ? Error(ErrSession) : Ok(El("user", ("balance", s.Account.Balance)));
 
-    // "name:count;..." where count = users whose session is in that room.
-    static XElement PointInfo(Session s, XElement cmd)
+    // The client applies what it sent; an empty login (quick, guest...) stays none.
+    static XElement ProfileSave(Session s, XElement cmd)
     {
         if (s == null) return Error(ErrSession);
-        var names = (A(cmd, "point", "path") ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries);
-        var info = names.Select(n => n + ":" + Session.All.Where(x => x.Rooms.Contains(n)).Select(x => x.Account).Distinct().Count());
-        return Ok(El("point", ("info", string.Join(";", info))));
+        var a = s.Account;
+        string login = Dec(cmd, "user", "login");
+        if (login == "") login = null;
+        if (login != null && Account.Find(x => x != a && x.Login == login) != null) return Error(ErrLoginTaken);
+        a.Login = login;
+        a.Password = Dec(cmd, "user", "password");
+        a.Nick = Dec(cmd, "user", "nick");
+        a.Gender = int.Parse(A(cmd, "user", "gender"));
+        a.Birthday = A(cmd, "user", "birthday");
+        a.Language = int.Parse(A(cmd, "user", "language"));
+        a.Country = int.Parse(A(cmd, "user", "country"));
+        a.Avatar = int.Parse(A(cmd, "user", "avatar"));
+        a.Color = A(cmd, "user", "color");
+        return Ok();
     }
+
+    // The answer to the server's /lobby/ping: late = now - the ping's value, in ms.
+    static XElement Pong(Session s, XElement cmd) => s == null ? Error(ErrSession)
+        : Ok(El("timer", ("late", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - long.Parse(A(cmd, "timer", "value")))));
 }

@@ -14,6 +14,7 @@ static class Program
     {
         HttpPort = Setting(args, "--http", "LG_HTTP_PORT", 8765);
         TcpPort = Setting(args, "--tcp", "LG_TCP_PORT", 8766);
+        int ping = Setting(args, "--ping", "LG_PING", 60), expire = Setting(args, "--expire", "LG_EXPIRE", 300);
         var http = new HttpListener();
         http.Prefixes.Add($"http://127.0.0.1:{HttpPort}/");
         http.Prefixes.Add($"http://localhost:{HttpPort}/");
@@ -22,7 +23,8 @@ static class Program
         tcp.Start();
         new Thread(() => HttpLoop(http)) { IsBackground = true }.Start();
         new Thread(() => TcpLoop(tcp)) { IsBackground = true }.Start();
-        Console.WriteLine($"server: http 127.0.0.1:{HttpPort} tcp 127.0.0.1:{TcpPort}");
+        using var tick = new Timer(_ => { lock (Lock) Session.Tick(ping, expire); }, null, 1000, 1000);
+        Console.WriteLine($"server: http 127.0.0.1:{HttpPort} tcp 127.0.0.1:{TcpPort} ping {ping}s expire {expire}s");
 
         // Stops on Ctrl-C or SIGTERM only: stdin may be closed at once under a test or a pipe.
         var stop = new ManualResetEventSlim();

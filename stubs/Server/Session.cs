@@ -10,7 +10,10 @@ class Session
     public Conn Conn;
     public string Language, Country, City;
     public readonly List<XElement> Pushes = new();
-    public readonly HashSet<string> Rooms = new();
+    public readonly HashSet<Room> Rooms = new();
+    public List<string> Points = new();
+    public Table Table;
+    public DateTime Seen = DateTime.UtcNow, Pinged = DateTime.UtcNow;
 
     public static Session Find(string sid, string hsh) => sid == null ? null : All.Find(s => s.Sid == sid && s.Hsh == hsh);
 
@@ -19,5 +22,39 @@ class Session
     {
         if (Conn != null) Conn.Send(cmd);
         else Pushes.Add(cmd);
+    }
+
+    // The session ends: it leaves its rooms and table; a kicked one is told (/lobby/lobby_drop) and loses its socket.
+    public void Drop(bool kick)
+    {
+        if (kick) Push(Xml.El("cmd_stc", ("path", "/lobby/lobby_drop")));
+        All.Remove(this);
+        if (Conn != null)
+        {
+            if (kick) Conn.Close();
+            Conn.Session = null;
+            Conn = null;
+        }
+        Rooms.Clear();
+        Table?.Leave(this);
+        Lobby.Changed();
+        Program.Log($"session of user {Account.Id} dropped");
+    }
+
+    // Every second: /lobby/ping to bound sessions every `ping` seconds (0: never); a session with
+    // neither socket nor poll for `expire` seconds is dropped, so its wake is refused.
+    public static void Tick(int ping, int expire)
+    {
+        var now = DateTime.UtcNow;
+        foreach (var s in All.ToList())
+        {
+            if (s.Conn == null && (now - s.Seen).TotalSeconds > expire) s.Drop(false);
+            else if (s.Conn != null && ping > 0 && (now - s.Pinged).TotalSeconds >= ping)
+            {
+                s.Pinged = now;
+                s.Push(new XElement("cmd_stc", new XAttribute("path", "/lobby/ping"),
+                    Xml.El("timer", ("value", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()))));
+            }
+        }
     }
 }

@@ -14,6 +14,7 @@ static class Web
         ["/proxy"] = Proxy,
         ["/tools/passremind.php"] = Remind,
         ["/auth/index.php"] = SocialKey,
+        ["/server/drop"] = Drop,
     };
 
     // The config: the proxy and the socket are this process.
@@ -25,6 +26,14 @@ static class Web
     // A pack of cmd_ctr/cmd_ctp in, a pack of their msg_stc answers out.
     static XElement Proxy(HttpListenerRequest req, XElement pack) =>
         pack?.Name == "pack" ? new XElement("pack", Dispatcher.Answers(pack, Dispatcher.Identify(pack), "proxy")) : Error(ErrBadRequest);
+
+    // Not the client's: /server/drop?user=ID makes the server drop that user's sessions and close their sockets.
+    static XElement Drop(HttpListenerRequest req, XElement body)
+    {
+        var list = Session.All.Where(s => s.Account.Id.ToString() == req.QueryString["user"]).ToList();
+        list.ForEach(s => s.Drop(true));
+        return list.Count > 0 ? Ok() : Error(ErrSession);
+    }
 
     // No mail goes out: the stand-in only logs the address.
     static XElement Remind(HttpListenerRequest req, XElement body)

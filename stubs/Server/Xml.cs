@@ -6,7 +6,8 @@ using System.Xml.Linq;
 static class Xml
 {
     // <error code="N"/> codes of the stand-in.
-    public const int ErrUnknownPath = 2, ErrSession = 3, ErrLogon = 4, ErrLoginTaken = 5, ErrBadRequest = 6;
+    public const int ErrUnknownPath = 2, ErrSession = 3, ErrLogon = 4, ErrLoginTaken = 5, ErrBadRequest = 6,
+        ErrNotFound = 7, ErrTableKey = 8, ErrTableRefused = 9;
 
     public static XElement Parse(string text)
     {

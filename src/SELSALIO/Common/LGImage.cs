@@ -142,7 +142,7 @@ namespace SELSALIO.Common
         {
             if (m_cb != null)
             {
-                LGEvent e = LGEvent.lgEvent(eventImageLoaded, (m_image == null)? 0: 1, this, this);
+                LGEvent e = LGEvent.lgEvent(eventImageLoaded, (m_image == null)? 1: 0, this, this);
                 m_cb(e);
             }
         }

@@ -38,7 +38,7 @@ namespace SELSALIO.Common
             return LGApplication.app().localizator().text(name, empty);
         }
 
-        public LGEventSchedule eventSchedule(string name, long count, long period, long delay, object data)
+        public LGEventSchedule eventSchedule(string name, long count, long period, long delay, object data = null)
         {
             return LGApplication.app().manager().eventSchedule(this, name, count, period, delay, data);
         }

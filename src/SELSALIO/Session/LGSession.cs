@@ -1951,13 +1951,13 @@ namespace SELSALIO.Session
                 return true;
             }
 
-            // The gcid is sent only in the form returned by xorEncode2 with quick as the second
-            // argument.
+            // The gcid is sent as xorEncode2 with quick as the key, a dash before every 4
+            // characters counted from the end ("xxxx-xxxx-xxxx").
             string enc      = LGCommon.xorEncode2( gcid, quick );
 
             for ( int i = enc.Length - 4; i >= 4; i -= 4 )
             {
-            	enc.Insert( i, "-" );
+            	enc = enc.Insert( i, "-" );
             }
 
             //------------------------
@@ -2849,6 +2849,19 @@ namespace SELSALIO.Session
             else
             {
                 logMsg( "open session ok" );
+
+                // The account is kept for LGSEnter and LGSLogonLast at the next start.
+                if ( LGApplication.app().remember() )
+                {
+                    SELSALIO.Models.LGMUser me = LGApplication.app().storage().me();
+                    string[] saved = { "login", me.m_login, "password", me.m_password, "nick", me.m_nick, "last", LGCommon.nowDateTime().ToString( "dd.MM.yyyy HH:mm" ) };
+                    for ( int i = 0; i < saved.Length; i += 2 )
+                    {
+                        SELSALIO.Common.File.LGFileString f = new SELSALIO.Common.File.LGFileString();
+                        f.contentStringSet( saved[i + 1] );
+                        f.save( "userData/" + saved[i] );
+                    }
+                }
 
                 LGApplication.app().manager().eventSend( this, eventOpen,    this, LGSession.errorNone );
                 LGApplication.app().manager().eventSend( this, eventBalance, this, LGSession.errorNone );

@@ -84,7 +84,10 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
 			T[] all = GetComponentsInChildren<T>(includeInactive);
-			return all.Length > 0 ? all[0] : (T)(object)blank(typeof(T));
+			if (all.Length > 0 || !m_placeholder)
+				return all.Length > 0 ? all[0] : default(T);
+			// On a placeholder the missing component comes on a new blank child, as if the prefab had one.
+			return transform.Find(typeof(T).Name).gameObject.GetComponent<T>();
 		}
 
 		public T[] GetComponentsInChildren<T>()

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources: prefab paths give blank placeholder assets, textures blank, text assets none.
+// Stand-in for UnityEngine.Resources: prefab paths give blank placeholder assets, textures blank, text assets the shipped files.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -23,6 +23,13 @@ namespace UnityEngine
 				return prefab(path).GetComponent<T>();
 			if (typeof(T).IsAssignableFrom(typeof(Texture2D)))
 				return (T)(Object)new Texture2D(8, 8) { name = last(path) };
+			if (typeof(T) == typeof(TextAsset))
+				foreach (string ext in new[] { ".xml", ".txt", ".bytes" })
+				{
+					string file = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", path + ext);
+					if (System.IO.File.Exists(file))
+						return (T)(Object)new TextAsset { name = last(path), bytes = System.IO.File.ReadAllBytes(file) };
+				}
 			return null;
 		}
 

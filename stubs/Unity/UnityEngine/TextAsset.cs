@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.TextAsset (the project ships none, so Resources never returns one).
+// Stand-in for UnityEngine.TextAsset: a file the project ships under a Resources folder.
 using System.Text;
 
 namespace UnityEngine

@@ -1,0 +1,6 @@
+namespace SELSALIO.Common
+{
+    public static class LGDispatcher
+    {
+    }
+}

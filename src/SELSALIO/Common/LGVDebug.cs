@@ -1,0 +1,10 @@
+namespace SELSALIO.Common
+{
+    public static class LGVDebug
+    {
+        public static void Log(string text)
+        {
+            LGApplication.m_log += "\n" + text;
+        }
+    }
+}

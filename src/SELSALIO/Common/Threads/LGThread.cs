@@ -1,0 +1,6 @@
+namespace SELSALIO.Common.Threads
+{
+    public class LGThread : LGObjectUpdate
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace SELSALIO.Views.UI
+{
+	/// <summary>
+	/// The list's NGUI grid; panel() is the clipping panel it scrolls in.
+	/// </summary>
+	public class LGVGrid : UIGrid
+	{
+		public UIPanel panel()
+		{
+			return GetComponentInParent<UIPanel>();
+		}
+	}
+}
