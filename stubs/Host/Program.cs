@@ -180,7 +180,7 @@ public static class Program
 	private static string path(GameObject root, Transform item)
 	{
 		string name = item.name;
-		if (item.name == "label" && item.parent != null && item.parent != root.transform)
+		if (item.parent != null && item.parent != root.transform)
 			name = item.parent.name + "/" + name;
 		return name;
 	}

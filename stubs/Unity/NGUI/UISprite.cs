@@ -1,4 +1,5 @@
 // Stand-in for NGUI's UISprite: an atlas sprite widget.
 public class UISprite : UIBasicSprite
 {
+	public string spriteName;
 }
