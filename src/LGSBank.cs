@@ -278,7 +278,7 @@ public class LGSBank : LGNavigatorScene
 		LGApplication.log("<color=green>Destroy " + this.GetType().ToString() + "</color>");
 	}
 
-	public virtual void onWake(object o)
+	protected override void onWake()
 	{
 		LGApplication.app().modalmanager().modalWaitHide(true);
 	}

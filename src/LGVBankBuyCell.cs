@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
@@ -6,6 +7,7 @@ using SELSALIO.Views.UI;
 
 /// <summary>
 /// A bank offer: title, amount and price; an offer with an end date counts down to it.
+/// Paid store products are simple cells, a paid promotion (type 2) an action, social tasks (5-7) bonuses, the rest free.
 /// </summary>
 public class LGVBankBuyCell : LGVListSelectableCell
 {
@@ -35,14 +37,14 @@ public class LGVBankBuyCell : LGVListSelectableCell
 		if (buy.m_type == 12)
 			m_type = LGVBankCellType.LGVBankSimpleCell;
 		else if (buy.m_type == 2)
-			m_type = LGVBankCellType.LGVBankBonusCell;
-		else if (buy.m_end > 0)
 			m_type = LGVBankCellType.LGVBankActionCell;
+		else if (buy.m_type >= 5 && buy.m_type <= 7)
+			m_type = LGVBankCellType.LGVBankBonusCell;
 		else
 			m_type = LGVBankCellType.LGVBankFreeCell;
 		find<UILabel>("Title").text = buy.m_title;
-		find<UILabel>("Amount").text = LGCommon.moneyFormatted(buy.m_amount);
-		find<UILabel>("Price").text = buy.m_type == 12 || buy.m_type == 2 ? buy.m_price + " " + buy.m_currency : localizable("bank.free", "Free");
+		find<UILabel>("Amount").text = LGCommon.moneyFormatted(buy.m_amount / 100);
+		find<UILabel>("Price").text = buy.m_type == 12 || buy.m_type == 2 ? buy.m_price.ToString("0.00", CultureInfo.InvariantCulture) + " " + buy.m_currency : localizable("bank.free", "Free");
 		if (buy.m_end > 0)
 		{
 			eventSign("/event/bank/timer/" + buy.m_id, onTimer);

@@ -15,6 +15,7 @@ static class Web
         ["/tools/passremind.php"] = Remind,
         ["/auth/index.php"] = SocialKey,
         ["/server/drop"] = Drop,
+        ["/cgi-bin/payment.cgi"] = Bank.Payment,
     };
 
     // The config: the proxy and the socket are this process.
