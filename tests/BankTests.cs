@@ -48,7 +48,7 @@ public class BankTests
 		string screen = app.showUntil("Buy coins");
 		Assert.Contains("Navbar/Caption: Bank", screen);
 		Assert.Contains("/Title: Free coins", screen);
-		Assert.Contains("/Title: Bonuses", screen);
+		Assert.Contains("/Title: Special offers", screen);
 		Assert.Contains(cell(screen, "Daily bonus") + "/Amount: 50", screen);
 		Assert.Contains(cell(screen, "Daily bonus") + "/Price: Free", screen);
 		Assert.Contains(cell(screen, "Subscribe to the news") + "/Amount: 100", screen);
