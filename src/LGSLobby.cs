@@ -480,6 +480,9 @@ public class LGSLobby : LGNavigatorScene {
     protected override void afterEnter() {
         eventSign("/lobby/lobby_update", onGameListUpdate);
         eventSign(LGApplication.app().contact().eventName(), onContactEvent);
+        // Counters pushed while another scene was on top were missed: ask again.
+        gameList();
+        onContactEvent(null);
     }
 
     protected override void onLeave() {

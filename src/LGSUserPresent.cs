@@ -50,9 +50,9 @@ public class LGSUserPresent : SELSALIO.Common.Navigator.LGNavigatorScene
     public void onPriceTouch()
     {
         Dictionary<string, string> list = new Dictionary<string, string>();
-        // The upper bound is exclusive, so m_unitMax itself is never offered: min 1 and max 5
-        // gives "1" to "4". If min is not below max, the picker is empty.
-        for (int i = m_selectedGift.m_unitMin; i < m_selectedGift.m_unitMax; i++)
+        // Both bounds are offered: min 1 and max 5 gives "1" to "5". If min is above max, the
+        // picker is empty.
+        for (int i = m_selectedGift.m_unitMin; i <= m_selectedGift.m_unitMax; i++)
         {
             String num = i.ToString();
             list.Add(num, num);

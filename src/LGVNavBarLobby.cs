@@ -13,7 +13,10 @@ public class LGVNavBarLobby : LGVObject
 	/// The mail badge shows while a mail is unread and this bar wants it.
 	/// </summary>
 	public static bool m_MailNotify = false;
+	public static bool m_GiftNotify = false;
+	public static bool m_AwardNotify = false;
 	public bool m_needMailNotify = true;
+	protected int m_shown = -1;
 
 	public string eventBackTouch { get { return "/event/navbar/back/" + m_uniqueId; } }
 	public string eventBankTouch { get { return "/event/navbar/bank/" + m_uniqueId; } }
@@ -55,14 +58,49 @@ public class LGVNavBarLobby : LGVObject
 
 	public void showNotification()
 	{
-		find<UIWidget>("MailNotify").gameObject.SetActive(m_MailNotify && m_needMailNotify);
+		notify("MailNotify", m_MailNotify && m_needMailNotify);
+		notify("GiftNotify", m_GiftNotify);
+		notify("AwardNotify", m_AwardNotify);
+	}
+
+	protected void notify(string name, bool on)
+	{
+		UIWidget badge = find<UIWidget>(name);
+		badge.gameObject.SetActive(on);
+		UILabel label = badge.GetComponentInChildren<UILabel>(true);
+		if (label != null)
+			label.text = on ? "new" : string.Empty;
 	}
 
 	public override void onStart()
 	{
 		eventSign(LGSession.eventBalance, onBalance);
+		eventSign(LGApplication.app().contact().eventName(), onContact);
 		onBalance(null);
 		showNotification();
+	}
+
+	/// <summary>
+	/// A message, a present or an award that arrives lights its badge on every bar.
+	/// </summary>
+	void onContact(LGEvent e)
+	{
+		LGContactMessage message = (LGContactMessage)e.m_data;
+		if (message.m_type == LGContactMessage.typeUserMessage())
+			m_MailNotify = true;
+		if (message.m_type == LGContactMessage.typeUserGift())
+			m_GiftNotify = true;
+		if (message.m_type == LGContactMessage.typeUserAward())
+			m_AwardNotify = true;
+	}
+
+	// The badges follow the flags, which any scene may clear.
+	void Update()
+	{
+		int shown = (m_MailNotify && m_needMailNotify ? 1 : 0) + (m_GiftNotify ? 2 : 0) + (m_AwardNotify ? 4 : 0);
+		if (shown != m_shown)
+			showNotification();
+		m_shown = shown;
 	}
 
 	void onBalance(LGEvent e)
@@ -92,11 +130,13 @@ public class LGVNavBarLobby : LGVObject
 
 	public void onNotificationAwardTouch()
 	{
+		m_AwardNotify = false;
 		eventSend(eventNotificationAwardTouch, null, 0);
 	}
 
 	public void onNotificationGiftTouch()
 	{
+		m_GiftNotify = false;
 		eventSend(eventNotificationGiftTouch, null, 0);
 	}
 

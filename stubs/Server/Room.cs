@@ -5,7 +5,7 @@ class Room
 {
     // One room for each lobby point of the client (LGSLobby, LGGames).
     public static readonly List<Room> All = new[] { "nardid", "nardik", "durak2_dozavala", "durak2_podkidnoy",
-        "durak2_teams", "durak2_perevodnoy", "durak2_teams_p" }.Select(h => new Room { Handle = h }).ToList();
+        "durak2_teams", "durak2_perevodnoy", "durak2_teams_p", "chat" }.Select(h => new Room { Handle = h }).ToList();
 
     public string Handle;
     public int Id = 1;

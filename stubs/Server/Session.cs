@@ -38,6 +38,7 @@ class Session
         Rooms.Clear();
         Table?.Leave(this);
         Lobby.Changed();
+        Contacts.Gone(this);
         Program.Log($"session of user {Account.Id} dropped");
     }
 

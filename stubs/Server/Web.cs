@@ -15,6 +15,8 @@ static class Web
         ["/tools/passremind.php"] = Remind,
         ["/auth/index.php"] = SocialKey,
         ["/server/drop"] = Drop,
+        ["/server/photo"] = Players.AddPhoto,
+        ["/server/award"] = Players.AddAward,
     };
 
     // The config: the proxy and the socket are this process.

@@ -116,14 +116,14 @@ namespace SELSALIO.Common
 	    }
 	    public static LGContactMessage messageGift(int type, LGMUser sender, LGMUser receiver, string text, int gift, int period)
 	    {
-		    LGContactMessage message = LGContactMessage.message(type,LGMUser.lgMe(),receiver,text);
+		    LGContactMessage message = LGContactMessage.message(type,sender,receiver,text);
 		    message.m_gift = gift;
 		    message.m_period = period;
 		    return message;
 	    }
 	    public static LGContactMessage messageAward(int type, LGMUser sender, LGMUser receiver, string text, int award, int period)
 	    {
-		    LGContactMessage message = LGContactMessage.message(type,LGMUser.lgMe(),receiver,text);
+		    LGContactMessage message = LGContactMessage.message(type,sender,receiver,text);
 		    message.m_award = award;
 		    message.m_period = period;
 		    return message;
