@@ -16,6 +16,8 @@ static class Web
         ["/auth/index.php"] = SocialKey,
         ["/server/drop"] = Drop,
         ["/cgi-bin/payment.cgi"] = Bank.Payment,
+        ["/server/photo"] = Players.AddPhoto,
+        ["/server/award"] = Players.AddAward,
     };
 
     // The config: the proxy and the socket are this process.
