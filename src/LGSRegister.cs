@@ -50,6 +50,11 @@ public class LGSRegister : LGNavigatorScene
 		navbar.headerButtonVisible	= false;
 		navbar.notificationButtonVisible	= false;
 		navbar.optionButtonVisible	= false;
+
+		find<LGVObject>("login").find<UILabel>("label").text	= localizable("enter.login_login","e-mail or login");
+		find<LGVObject>("password").find<UILabel>("label").text	= localizable("enter.login_pass","password");
+		find<LGVObject>("nick").find<UILabel>("label").text	= localizable("enter.register_nick","nick");
+		find<LGVObject>("Register").find<UILabel>("label").text	= localizable("enter.registerLG","Register new");
 	}
 	
 	protected override void	onEnter	()

@@ -42,6 +42,9 @@ public class LGSRemind : LGNavigatorScene
 		navbar.headerButtonVisible	= false;
 		navbar.notificationButtonVisible	= false;
 		navbar.optionButtonVisible	= false;
+
+		find<LGVObject>("email").find<UILabel>("label").text	= localizable("enter.remind_email","e-mail");
+		find<LGVObject>("Remind").find<UILabel>("label").text	= localizable("enter.login_remind","Remind password");
 	}
 	
 	protected override void	onEnter	()

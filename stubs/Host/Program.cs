@@ -1,6 +1,7 @@
 // Stand-in for the engine's host: runs the frame loop, prints the program's log and takes a player's input, one command a line.
 using System;
 using System.Collections.Concurrent;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -60,6 +61,8 @@ public static class Program
 				break;
 			case "type":
 				UIInput field = find<UIInput>(top(), words[1]);
+				if (field == null && top() != null) // the prefab's input: on a placeholder, looked up is made
+					field = (find<Transform>(top(), words[1]) ?? top().transform.Find(words[1])).GetComponent<UIInput>();
 				if (field == null)
 					Console.WriteLine("host: no input " + words[1]);
 				else
@@ -125,7 +128,14 @@ public static class Program
 			Console.WriteLine("host: no object " + objectName);
 			return;
 		}
-		foreach (Component component in target.GetComponents<Component>())
+		UIButton[] buttons = target.GetComponents<UIButton>();
+		if (buttons.Length > 0 && !buttons[0].isEnabled)
+		{
+			Console.WriteLine("host: " + objectName + " is disabled");
+			return;
+		}
+		// A button wired to the scene: the handler is on the scene, not on the button.
+		foreach (Component component in target.GetComponents<Component>().Concat(scene.GetComponents<Component>()))
 		{
 			MethodInfo method = component.GetType().GetMethod(handler, BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);
 			if (method != null)

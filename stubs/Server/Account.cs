@@ -14,10 +14,13 @@ class Account
 
     public static Account Find(Predicate<Account> match) => All.Find(match);
 
+    // Every account gets a login and password (the client keeps them and its last-account screen logs on with them).
     public static Account Create(string kind, string nick)
     {
-        var a = new Account { Id = All.Count + 1, Kind = kind };
+        var a = new Account { Id = All.Count + 1, Kind = kind, Password = Xml.Hex(4) };
         a.Nick = nick ?? kind + a.Id;
+        a.Login = kind + a.Id;
+        while (Find(x => x.Login == a.Login) != null) a.Login += "_";
         All.Add(a);
         return a;
     }

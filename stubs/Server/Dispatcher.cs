@@ -84,7 +84,7 @@ static class Dispatcher
         else if (secret != null) a = Account.Find(x => x.Secret == secret);
         else a = Account.Find(x => x.Login != null && x.Login == login && x.Password == password);
         if (a == null) return Error(ErrLogon);
-        if (a.Kind is "gc" or "quick") { a.Quick = quick; a.Gcid = gcid; }
+        if (quick != null) { a.Quick = quick; a.Gcid = gcid; }
         return Open(a, cmd);
     }
 
@@ -125,7 +125,7 @@ static class Dispatcher
     // Balance in hundredths, plain decimal (protocol.md §1.10).
     static XElement BalanceGet(Session s, XElement cmd) => s == null ? Error(ErrSession) : Ok(El("user", ("balance", s.Account.Balance)));
 
-    // The client applies what it sent; an empty login (quick, guest...) stays none.
+    // The client applies what it sent; an empty login stays none.
     static XElement ProfileSave(Session s, XElement cmd)
     {
         if (s == null) return Error(ErrSession);
