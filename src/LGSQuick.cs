@@ -7,7 +7,6 @@ using SELSALIO.Common.Events;
 using SELSALIO.Common.Navigator;
 using SELSALIO.Session;
 using SELSALIO.Models;
-using SELSALIO.Game;
 
 /// <summary>
 /// A room's tables (the context, an LGMRoom), one LGVBigTable each in the grid "Tables". It enters the
@@ -120,7 +119,6 @@ public class LGSQuick : LGNavigatorScene, ILGNavbarSegue
         msg.attrAddInt("room.id", m_room.m_id);
         msg.attrAdd("room.handle", m_room.m_handle);
         msg.attrAdd("room.update", "on");
-        msg.attrAdd("room.version", LGGames.serverVersionForGameWithName(m_room.m_handle));
 
         logMsg("<color=green><b>" + MethodBase.GetCurrentMethod().Name + "</b></color> " + msg.toPrettyString());
         LGApplication.app().session().sendServer("/lobby/room_enter", msg, this, onRoomEnter);

@@ -12,16 +12,19 @@ using SELSALIO.Models;
 /// </summary>
 public class LGSTablePassword : LGNavigatorScene 
 {
+	UIInput	m_password;
+
 	public void	onEnterTouch	()
 	{
 		if (m_navigator.canDoBack()) {
-			((LGMTable)m_context).m_password	= find<UIInput>("password").value;
+			((LGMTable)m_context).m_password	= m_password.value;
 			m_navigator.sceneLoadWithAnimForw("LGSGame", m_context);
 		}
 	}
 
 	protected override void	onCreate	()
 	{
+		m_password	= find<UIInput>("password");
 		loadNavbar("LGVNavbar", true);
 		var	navbar	= ((LGVNavBarLobby)m_navbar);
 		navbar.caption		= localizable("game.titleTablePassword","Table password");

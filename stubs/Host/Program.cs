@@ -101,16 +101,17 @@ public static class Program
 		if (scene == null)
 			return null;
 		foreach (T item in scene.GetComponentsInChildren<T>(false))
-			if (item.gameObject.name == name)
+			if (item.gameObject.name == name || path(scene, item.transform) == name)
 				return item;
 		foreach (GameObject modal in modals())
 			foreach (T item in modal.GetComponentsInChildren<T>(false))
-				if (item.gameObject.name == name)
+				if (item.gameObject.name == name || path(modal, item.transform) == name)
 					return item;
 		return null;
 	}
 
-	// A touch on a button calls the handler it is wired to: on the top scene, or on a component of the named object in it.
+	// A touch on a button calls the handler it is wired to: on the top scene, or on a component of the named object in it
+	// (a name, or parent/name as show prints it).
 	private static void tap(string handler, string objectName)
 	{
 		GameObject scene = top();

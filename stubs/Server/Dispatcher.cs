@@ -50,13 +50,15 @@ static class Dispatcher
         return new XElement("msg_stc", new XAttribute("id", id), new XAttribute("path", path), r);
     }
 
-    // Logon answer: a new session for the account (protocol.md §4.1 P1-P6).
+    // Logon answer: a new session for the account (protocol.md §4.1 P1-P6). The location names the room
+    // an earlier session of the account is still in (the program ended there), so the player goes back to it.
     static XElement Open(Account a, XElement cmd)
     {
+        var room = Session.All.FirstOrDefault(x => x.Account == a && x.Rooms.Count > 0)?.Rooms.First();
         var s = new Session { Account = a, Language = A(cmd, "session", "language"), Country = A(cmd, "session", "country"), City = A(cmd, "session", "city") };
         Session.All.Add(s);
         return Ok(El("session", ("sid", s.Sid), ("key", s.Key), ("hsh", s.Hsh)), a.Block(),
-            El("location", ("handle", ""), ("room", ""), ("table", "")));
+            El("location", ("handle", room?.Handle ?? ""), ("room", room?.Id.ToString() ?? ""), ("table", "")));
     }
 
     static XElement Register(Session _, XElement cmd)

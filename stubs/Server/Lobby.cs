@@ -63,7 +63,7 @@ static class Lobby
         s.Table?.Leave(s);
         var t = new Table(r, s);
         r.Tables.Add(t);
-        r.Update("table_update", t);
+        r.Update("table_add", t);
         return Ok(t.Data());
     }
 

@@ -18,7 +18,7 @@ class Room
 
     public XElement TableList() => new("tables", Tables.Select(t => t.Data()));
 
-    // <path>/room_update to the subscribers: op is table_update (created or changed) or table_del.
+    // <path>/room_update to the subscribers: op is table_add, table_update or table_del.
     public void Update(string op, Table t)
     {
         foreach (var s in Session.All.Where(s => s.Rooms.Contains(this)))

@@ -59,6 +59,7 @@ namespace UnityEngine
 		public static void frame(float deltaTime)
 		{
 			Time.advance(deltaTime);
+			Coroutine[] running = s_coroutines.ToArray(); // one started in this frame resumes in the next, as in Unity
 			s_keysNow = s_keysNext;
 			s_keysNext = new HashSet<KeyCode>();
 			for (int n = s_posted.Count; n > 0 && s_posted.TryDequeue(out Action a); n--)
@@ -73,7 +74,7 @@ namespace UnityEngine
 			foreach (MonoBehaviour b in list)
 				if (b.m_started && b.isActiveAndEnabled)
 					send(b, "Update");
-			foreach (Coroutine c in s_coroutines.ToArray())
+			foreach (Coroutine c in running)
 				c.step();
 			s_coroutines.RemoveAll(c => c.m_done);
 			foreach (MonoBehaviour b in behaviours())
