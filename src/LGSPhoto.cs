@@ -56,6 +56,7 @@ public class LGSPhoto : LGNavigatorScene
             }
             m_navigator.sceneLoadWithAnimForw("LGSError");
         }
+        else
         {
             m_grid.Reposition();
             ((LGVNavBarLobby)m_navbar).caption = localizable("album.titleAlbum", "Photo ") + 1.ToString() + "/" + m_user.m_photoCount.ToString();
@@ -76,15 +77,10 @@ public class LGSPhoto : LGNavigatorScene
             int iw = 240;
             int ih = 240;
 
-            if (texture.width > texture.height)
-            {
-                iw *= (texture.width * texture.width) / (texture.height * texture.height);
-            }
-
             float aspect = (float)texture.width / (float)texture.height;
 
             iw = (aspect >= 1.0f) ? iw : Mathf.FloorToInt(ih * aspect);
-            ih = (aspect < 1.0f) ? ih : Mathf.FloorToInt(ih * aspect);
+            ih = (aspect < 1.0f) ? ih : Mathf.FloorToInt(ih / aspect);
 
             iw *= 2;
             ih *= 2;
@@ -130,9 +126,10 @@ public class LGSPhoto : LGNavigatorScene
             {
                 if (m_PhotoPlaces.Count > m_user.m_photoCount)
                 {
-                    for (int i = m_PhotoPlaces.Count; i > m_PhotoPlaces.Count; i--)
+                    for (int i = m_PhotoPlaces.Count; i > m_user.m_photoCount; i--)
                     {
-                        Destroy(m_PhotoPlaces[i - 1]);
+                        Destroy(m_PhotoPlaces[i - 1].gameObject);
+                        m_PhotoPlaces.RemoveAt(i - 1);
                     }
                 }
                 else if (m_PhotoPlaces.Count < m_user.m_photoCount)
@@ -192,7 +189,7 @@ public class LGSPhoto : LGNavigatorScene
         LGApplication.app().modalmanager().modalHideAll();
         SA_Singleton<UM_Camera>.Instance.OnImagePicked += onImagePicked;
         LGApplication.app().gameCenter().m_skip = true;
-        SA_Singleton<UM_Camera>.Instance.GetImageFromGallery();
+        SA_Singleton<UM_Camera>.Instance.GetImageFromCamera();
     }
 
     public void add()
@@ -200,7 +197,7 @@ public class LGSPhoto : LGNavigatorScene
         LGApplication.app().modalmanager().modalHideAll();
         SA_Singleton<UM_Camera>.Instance.OnImagePicked += onImagePicked;
         LGApplication.app().gameCenter().m_skip = true;
-        SA_Singleton<UM_Camera>.Instance.GetImageFromCamera();
+        SA_Singleton<UM_Camera>.Instance.GetImageFromGallery();
     }
 
     public void del()
@@ -232,8 +229,8 @@ public class LGSPhoto : LGNavigatorScene
             var aPP = LGCommon.Button4PickerShow(take, add, del, save);
             aPP.setButton1Label(localizable("profile.profile_album_add", "take photo"));
             aPP.setButton2Label(localizable("profile.profile_album_take", "select from album"));
-            aPP.setButton3Label(localizable("profile.profile_album_del", "select from album"));
-            aPP.setButton4Label(localizable("profile.profile_album_save", "select from album"));
+            aPP.setButton3Label(localizable("profile.profile_album_del", "delete"));
+            aPP.setButton4Label(localizable("profile.profile_album_save", "save"));
         }
     }
 
@@ -278,9 +275,10 @@ public class LGSPhoto : LGNavigatorScene
         {
             if (m_PhotoPlaces.Count > m_user.m_photoCount)
             {
-                for (int i = m_PhotoPlaces.Count; i > m_PhotoPlaces.Count; i--)
+                for (int i = m_PhotoPlaces.Count; i > m_user.m_photoCount; i--)
                 {
-                    Destroy(m_PhotoPlaces[i - 1]);
+                    Destroy(m_PhotoPlaces[i - 1].gameObject);
+                    m_PhotoPlaces.RemoveAt(i - 1);
                 }
             }
             else if (m_PhotoPlaces.Count < m_user.m_photoCount)
@@ -342,7 +340,6 @@ public class LGSPhoto : LGNavigatorScene
         if (m_user == LGMUser.lgMe())
         {
             aNavbar.optionButtonVisible = true;
-            eventSign(((LGVNavBarLobby)m_navbar).eventOptionsTouch, onEventNavbarOptionsTouch);
         }
         else
         {
@@ -379,6 +376,8 @@ public class LGSPhoto : LGNavigatorScene
     {
         LGApplication.log("<color=green>Enter " + this.GetType().ToString() + "</color>");
         eventSign(((LGVNavBarLobby)m_navbar).eventBackTouch, onEventNavbarBackTouch);
+        if (m_user == LGMUser.lgMe())
+            eventSign(((LGVNavBarLobby)m_navbar).eventOptionsTouch, onEventNavbarOptionsTouch);
     }
 
     protected override void onLeave()

@@ -150,7 +150,7 @@ public static class Program
 		return list.ToArray();
 	}
 
-	// The renderer's stand-in: the top scene's name and the text of its active labels and inputs, then the modals'.
+	// The renderer's stand-in: the top scene's name, the text of its active labels and inputs and its pictures' sizes, then the modals'.
 	public static string show()
 	{
 		StringBuilder text = new StringBuilder();
@@ -175,6 +175,9 @@ public static class Program
 		foreach (UILabel label in root.GetComponentsInChildren<UILabel>(false))
 			if (!string.IsNullOrEmpty(label.text) && label.GetComponents<UIInput>().Length == 0)
 				text.Append("  ").Append(path(root, label.transform)).Append(": ").Append(label.text).Append('\n');
+		foreach (UITexture picture in root.GetComponentsInChildren<UITexture>(false))
+			if (picture.mainTexture != null && picture.mainTexture.width > 0)
+				text.Append("  ").Append(path(root, picture.transform)).Append(": picture ").Append(picture.mainTexture.width).Append('x').Append(picture.mainTexture.height).Append('\n');
 	}
 
 	private static string path(GameObject root, Transform item)

@@ -27,6 +27,9 @@ static class Dispatcher
         ["/lobby/table_leave"] = Lobby.TableLeave,
         ["/lobby/lobby_return"] = Lobby.LobbyReturn,
         ["/table/convention"] = Lobby.TableConvention,
+        ["/user/info/common"] = Photos.Common,
+        ["/user/info/photo_list"] = Photos.List,
+        ["/user/info/photo_info"] = Photos.Info,
     };
 
     public static Session Identify(XElement pack)

@@ -15,6 +15,7 @@ static class Program
         HttpPort = Setting(args, "--http", "LG_HTTP_PORT", 8765);
         TcpPort = Setting(args, "--tcp", "LG_TCP_PORT", 8766);
         int ping = Setting(args, "--ping", "LG_PING", 60), expire = Setting(args, "--expire", "LG_EXPIRE", 300);
+        Photos.Limit = Setting(args, "--album", "LG_ALBUM", 20);
         var http = new HttpListener();
         http.Prefixes.Add($"http://127.0.0.1:{HttpPort}/");
         http.Prefixes.Add($"http://localhost:{HttpPort}/");
@@ -57,6 +58,7 @@ static class Program
 
     static void Serve(HttpListenerContext c)
     {
+        if (Photos.Serve(c)) return;
         string path = c.Request.Url.AbsolutePath;
         int status = 200;
         XElement reply;

@@ -40,7 +40,7 @@ namespace SELSALIO.Models
 
 			int gameId = data.attrInt( "game_id" );
 
-			if( m_id > 0 && gameId > 0 && m_id != gameId || gameId < 1 )
+			if( m_gameId > 0 && gameId > 0 && m_gameId != gameId || gameId < 1 )
 				return;
 			
 			int result	= data.attrInt( "result" );
