@@ -145,22 +145,23 @@ public class LGVProfile : LGVObject
 	{
 		LGMUser me = LGMUser.lgMe();
 		if (!LGApplication.app().session().profileSave(input("Login"), input("Password"), input("Nick"), m_gender, input("Birthday"), m_language, m_country, me.m_avatar, me.m_color))
-		{
-			onProfileSave(LGEvent.lgEvent(LGSession.eventProfileSave, 1, this, null));
-			return;
-		}
-		LGApplication.app().modalmanager().modalWaitShow("wait.Waiting");
+			saveError();
+		else
+			LGApplication.app().modalmanager().modalWaitShow("wait.Waiting");
 	}
 
 	void onProfileSave(LGEvent e)
 	{
 		LGApplication.app().modalmanager().modalWaitHide(true);
 		if (e.m_error != 0)
-		{
-			LGApplication.app().navigator().sceneLoadWithAnimForw("LGSError", localizable("profile.save_error", "The profile is not saved"));
-			return;
-		}
-		fillFields();
+			saveError();
+		else
+			fillFields();
+	}
+
+	void saveError()
+	{
+		LGApplication.app().navigator().sceneLoadWithAnimForw("LGSError", localizable("profile.save_error", "The profile is not saved"));
 	}
 
 	public void onSoundTouch()

@@ -12,9 +12,10 @@ public sealed class ServerProcess : IDisposable
 	public readonly StringWriter m_log = new StringWriter();
 	private readonly Process m_process;
 
-	public ServerProcess()
+	// args: more settings of the stand-in, e.g. "--album 0".
+	public ServerProcess(string args = "")
 	{
-		m_process = Process.Start(new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Server.dll") + " --http " + m_http + " --tcp " + m_tcp + " --ping 0")
+		m_process = Process.Start(new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Server.dll") + " --http " + m_http + " --tcp " + m_tcp + " --ping 0 " + args)
 		{
 			RedirectStandardOutput = true,
 			RedirectStandardInput = true,
