@@ -8,6 +8,7 @@ using static Xml;
 class Photo
 {
     public int Id, User;
+    public string Title = "";
     public byte[] Data;
     public string File => $"ph_{Id}.jpg";
 }
@@ -39,7 +40,7 @@ static class Photos
     {
         if (s == null) return Error(ErrSession);
         var p = All.Find(x => x.Id.ToString() == A(cmd, "photo", "id"));
-        return p == null ? Error(ErrNotFound) : Ok(El("photo", ("id", p.Id), ("title", ""), ("file", p.File), ("user", p.User)));
+        return p == null ? Error(ErrNotFound) : Ok(El("photo", ("id", p.Id), ("title", Enc(p.Title)), ("file", p.File), ("user", p.User)));
     }
 
     // The plain HTTP side: adduserpic.php (AddUserpic: a multipart JPEG; DelUserpic) and the pictures under /userpic/. False for other paths.
