@@ -79,8 +79,8 @@ public class PlayersTests
 		(HostProcess b, HostProcess a) = twoPlayers(server);
 		using (b) using (a)
 		{
-			serverGet(server, "/server/photo?user=1&title=At%20sea");
 			serverGet(server, "/server/photo?user=1&title=Home");
+			serverGet(server, "/server/photo?user=1&title=At%20sea");
 			Assert.Contains("LGVUserInfo/Photos: 2", openInfo(a, 1));
 			a.send("tap onPhotoTouch LGVUserInfo");
 			string screen = a.showUntil("LGVAlbumPhoto/Label");

@@ -89,15 +89,16 @@ static class Photos
         return Ok(new XAttribute("url", $"http://img.photohost.example/userpic/ph/{p.File}"));
     }
 
-    // A photo's file, or a user's avatar av_<id>.jpg: a plain square in a colour of its own.
+    // A photo's file, or a user's avatar av_<id>.jpg: a plain square in a colour of its own (also for a photo given without a file).
     static byte[] Picture(string file)
     {
         var p = All.Find(x => x.File == file);
-        if (p != null) return p.Data;
+        if (p?.Data != null) return p.Data;
         var a = file.StartsWith("av_") ? Account.Find(x => $"av_{x.Id}.jpg" == file) : null;
-        if (a == null) return null;
+        if (a == null && p == null) return null;
+        int shade = a?.Id ?? p.Id;
         byte[] rgb = new byte[64 * 64 * 3];
-        for (int i = 0; i < rgb.Length; i++) rgb[i] = (byte)(a.Id * 50 * (i % 3 + 1));
+        for (int i = 0; i < rgb.Length; i++) rgb[i] = (byte)(shade * 50 * (i % 3 + 1));
         var m = new MemoryStream();
         new ImageWriter().WriteJpg(rgb, 64, 64, ColorComponents.RedGreenBlue, m, 90);
         return m.ToArray();
