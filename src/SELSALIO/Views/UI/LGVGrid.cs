@@ -7,7 +7,7 @@ namespace SELSALIO.Views.UI
 	{
 		public UIPanel panel()
 		{
-			return GetComponentInParent<UIPanel>();
+			return GetComponentInParent<UIScrollView>().GetComponent<UIPanel>();
 		}
 	}
 }
