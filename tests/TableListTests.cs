@@ -182,7 +182,7 @@ public class TableListTests
 	}
 
 	// A player's avatar at a table opens LGSUserInfo for that player.
-	[Fact(Skip = "the seat's avatar stays hidden until the server answers /user/info/common (issue 10)")]
+	[Fact]
 	public void aSeatedPlayersAvatarOpensTheUserInfo()
 	{
 		using ServerProcess server = new ServerProcess();
