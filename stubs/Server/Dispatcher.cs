@@ -26,7 +26,14 @@ static class Dispatcher
         ["/lobby/table_join"] = Lobby.TableJoin,
         ["/lobby/table_leave"] = Lobby.TableLeave,
         ["/lobby/lobby_return"] = Lobby.LobbyReturn,
-        ["/table/convention"] = Lobby.TableConvention,
+        ["/table/convention"] = Tables.H(Lobby.TableConvention),
+        ["/table/enter"] = Tables.H(Tables.Enter),
+        ["/table/place_enter"] = Tables.H(Tables.PlaceEnter),
+        ["/table/watch"] = Tables.H(Tables.Watch),
+        ["/table/accept"] = Tables.H(Tables.Accept),
+        ["/table/drop"] = Tables.H(Tables.Drop),
+        ["/table/turn"] = Tables.H(Tables.Turn),
+        ["/table/chat"] = Tables.H(Tables.Chat),
     };
 
     public static Session Identify(XElement pack)
