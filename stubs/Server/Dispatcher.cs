@@ -26,7 +26,6 @@ static class Dispatcher
         ["/lobby/table_join"] = Lobby.TableJoin,
         ["/lobby/table_leave"] = Lobby.TableLeave,
         ["/lobby/lobby_return"] = Lobby.LobbyReturn,
-        ["/table/convention"] = Tables.H(Lobby.TableConvention),
         ["/table/enter"] = Tables.H(Tables.Enter),
         ["/table/place_enter"] = Tables.H(Tables.PlaceEnter),
         ["/table/watch"] = Tables.H(Tables.Watch),
@@ -34,6 +33,7 @@ static class Dispatcher
         ["/table/drop"] = Tables.H(Tables.Drop),
         ["/table/turn"] = Tables.H(Tables.Turn),
         ["/table/chat"] = Tables.H(Tables.Chat),
+        ["/table/convention"] = Lobby.TableConvention,
     };
 
     public static Session Identify(XElement pack)

@@ -14,9 +14,9 @@ static class Web
         ["/proxy"] = Proxy,
         ["/tools/passremind.php"] = Remind,
         ["/auth/index.php"] = SocialKey,
-        ["/server/drop"] = Drop,
         ["/server/table_drop"] = Tables.DropHook,
         ["/server/nardi"] = Tables.NardiHook,
+        ["/server/drop"] = Drop,
     };
 
     // The config: the proxy and the socket are this process.
