@@ -222,7 +222,6 @@ public class LGSGame : LGNavigatorScene {
 		m_isLeave = false;
 		if (m_adapter.isCreated()) {
 			m_adapter.showGame();
-			return;
 		}
 		else {
 			if (isContextString) {

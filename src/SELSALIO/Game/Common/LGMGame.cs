@@ -732,7 +732,7 @@ namespace SELSALIO.Game.Common
 
 		public void gameTimeIsUpForPlace( LGMGamePlace place )
 		{
-			place.turnTimeIsUpForPlace();
+			place.gameTimeIsUpForPlace();
 			onGameTimeIsUpForPlace(place);
 			if (m_view != null)
 			{

@@ -134,7 +134,7 @@ namespace SELSALIO.Game.Durak
             (m_model as LGMDurak).gameTypeSet((m_convention as LGMDurakConvention).m_gameType);
             (m_model as LGMDurak).teamsSet((m_convention as LGMDurakConvention).m_team);
 
-            foreach (var mplace in m_model.m_places)
+            foreach (LGMGamePlace mplace in m_model.m_places)
             {
                 mplace.m_place.m_turnTime = m_convention.m_timeTurn;
                 mplace.m_place.m_gameTime = m_convention.m_timeGame;
@@ -291,7 +291,7 @@ namespace SELSALIO.Game.Durak
 				if (m_joinType == 1)
 				{
 					var p_set = LGData.lgData("TimerSet");
-					foreach (var mplace in m_model.m_places)
+					foreach (LGMGamePlace mplace in m_model.m_places)
 					{
 						var p_timer = LGData.lgData("timer");
 	                    p_timer.attrAddInt("place", mplace.m_id);
@@ -323,7 +323,7 @@ namespace SELSALIO.Game.Durak
 
                     if (place.m_scoreGame != 0)
                     {
-                        place.m_state = place.isOccupy() ? LGMGamePlace.LGMGamePlaceState.LGMGamePlaceStateLoser : LGMGamePlace.LGMGamePlaceState.LGMGamePlaceStateWinner;
+                        place.m_state = place.isOccupy() ? LGMGamePlace.LGMGamePlaceState.LGMGamePlaceStateMiss : LGMGamePlace.LGMGamePlaceState.LGMGamePlaceStateMissEmpty;
                         gameStopTimerForPlace(m_model.placeById(place.m_id).m_place);
                         continue;
                     }

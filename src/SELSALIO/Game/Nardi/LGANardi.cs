@@ -295,12 +295,12 @@ namespace SELSALIO.Game.Nardi
                     if (model.placeMy() == null)
                         return;
                     var value = turnData.attrInt("upstake");
-                    LGMNardiPlace opponentPlace = null;
-                    foreach (LGMNardiPlace pl in model.m_places)
+                    LGMNardiPlaceMy opponentPlace = null;
+                    foreach (LGMGamePlace pl in model.m_places)
                     {
                         if (pl != op)
                         {
-                            opponentPlace = pl;
+                            opponentPlace = pl as LGMNardiPlaceMy;
                             break;
                         }
                             

@@ -25,7 +25,7 @@ namespace SELSALIO.Game.Durak.Place
         protected sealed override void onGameEnd()
         {
             m_hand.clean();
-            m_state = isOccupy() ? LGMGamePlaceState.Player : canEnter() ? LGMGamePlaceState.Waiter : LGMGamePlaceState.Waiting;
+            m_state = isOccupy() ? LGMGamePlaceState.LGMGamePlaceStateOccupy : canEnter() ? LGMGamePlaceState.LGMGamePlaceStateEmptyJoin : LGMGamePlaceState.LGMGamePlaceStateEmpty;
 			m_scoreGame = 0;
         }
 

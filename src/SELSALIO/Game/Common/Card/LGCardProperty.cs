@@ -1,0 +1,9 @@
+namespace SELSALIO.Game.Common.Card
+{
+    [System.Flags]
+    public enum LGCardProperty
+    {
+        LGCardPropertyNone = 0,
+        LGCardPropertyUnmovable = 1
+    }
+}

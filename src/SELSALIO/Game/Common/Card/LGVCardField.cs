@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+
+namespace SELSALIO.Game.Common.Card
+{
+    /// <summary>
+    /// The table's field: attack and beat cards in pairs; the free targets a selected card may go to
+    /// are card views with no model in cards() (named Target<index>).
+    /// </summary>
+    public class LGVCardField : LGVCardCollection
+    {
+        public LGVCard m_rotationTemplate;
+
+        public static LGVCardField field(LGMCardField model, string prefab, LGVGame owner, string template, int rows, string cardPrefab)
+        {
+            return make<LGVCardField>(model, prefab, owner, owner.find<UIWidget>(template).transform.localPosition, template, cardPrefab);
+        }
+
+        public List<LGVCard> cards()
+        {
+            return m_views;
+        }
+
+        public void displayCards()
+        {
+            for (int i = 0; i < m_views.Count; i++)
+                if (m_views[i] != null && m_views[i].m_model == null)
+                {
+                    m_views[i].name = "Target" + i;
+                    m_views[i].transform.parent = transform;
+                }
+        }
+    }
+}
