@@ -77,13 +77,16 @@ static class Lobby
         bool watch = A(cmd, "table", "watch") == "yes";
         if (s.Table == t && watch == t.Watchers.Contains(s)) return Ok(t.Data());
         int place = Array.IndexOf(t.Seats, null);
-        if (watch ? (string)t.Convention.Attribute("observe") != "1" : place < 0) return Error(ErrTableRefused);
+        if (watch ? t.Attr("observe") != "1" : place < 0 || t.Game != null || s.Account.Balance < t.Bet) return Error(ErrTableRefused);
         if (s.Table == t) t.Remove(s);
         else s.Table?.Leave(s);
         if (watch) t.Watchers.Add(s);
         else t.Seats[place] = s;
         s.Table = t;
+        if (watch) t.Push("watcher_add", s, Table.User(s), t.Data());
+        else t.Push("player_add", s, El("place", ("id", place + 1)), Table.User(s), t.Data());
         t.Room.Update("table_update", t);
+        t.CheckOffer();
         return Ok(t.Data());
     }
 
@@ -102,14 +105,18 @@ static class Lobby
     }
 
     // <table id room handle/><convention .../> from the table's creator (the one in place 1).
-    public static XElement TableConvention(Session s, XElement cmd)
+    public static XElement TableConvention(Session s, XElement cmd) => Tables.H(Convention)(s, cmd);
+
+    static XElement Convention(Session s, XElement cmd)
     {
         if (s == null) return Error(ErrSession);
         var t = Table.Find(A(cmd, "table", "id"));
         if (t == null || cmd.Element("convention") == null) return Error(ErrNotFound);
-        if (t.Seats[0] != s) return Error(ErrTableRefused);
+        if (t.Seats[0] != s || t.Game != null) return Error(ErrTableRefused);
         t.Apply(cmd.Element("convention"));
         t.Room.Update("table_update", t);
-        return Ok(t.Data());
+        var r = t.Enter(s);
+        t.CheckOffer();
+        return r;
     }
 }

@@ -14,6 +14,8 @@ static class Web
         ["/proxy"] = Proxy,
         ["/tools/passremind.php"] = Remind,
         ["/auth/index.php"] = SocialKey,
+        ["/server/table_drop"] = Tables.DropHook,
+        ["/server/nardi"] = Tables.NardiHook,
         ["/server/drop"] = Drop,
         ["/cgi-bin/payment.cgi"] = Bank.Payment,
         ["/server/photo"] = Players.AddPhoto,
