@@ -119,6 +119,7 @@ public class LGSQuick : LGNavigatorScene, ILGNavbarSegue
         msg.attrAddInt("room.id", m_room.m_id);
         msg.attrAdd("room.handle", m_room.m_handle);
         msg.attrAdd("room.update", "on");
+        msg.attrAdd("room.version", SELSALIO.Game.LGGames.serverVersionForGameWithName(m_room.m_handle));
 
         logMsg("<color=green><b>" + MethodBase.GetCurrentMethod().Name + "</b></color> " + msg.toPrettyString());
         LGApplication.app().session().sendServer("/lobby/room_enter", msg, this, onRoomEnter);

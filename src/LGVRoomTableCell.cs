@@ -33,6 +33,8 @@ public class LGVRoomTableCell : SELSALIO.Views.UI.LGVCollectionCell
                 c.m_count = labels[i];
             }
         }
+        c.m_name = c.find<UILabel>("GameName");
+        c.m_count = c.find<UILabel>("UserCount");
 
         return c;
     }

@@ -105,7 +105,7 @@ public class TableListTests
 	}
 
 	// LGSRoom, where the server's location leads: the player left the program in a room and logs on again.
-	[Fact(Skip = "LGSRoom and LGVRoomTableCell join the build with LGGames (issue 6); the placeholder cell and collection need the lead's change")]
+	[Fact]
 	public void theLocationLeadsToTheRoomsTableCellsLive()
 	{
 		using ServerProcess server = new ServerProcess();
@@ -196,7 +196,7 @@ public class TableListTests
 	}
 
 	// A wrong password comes back to LGSError over LGSTablePassword.
-	[Fact(Skip = "LGSGame sends the join (issue 6)")]
+	[Fact]
 	public void aWrongTablePasswordShowsTheError()
 	{
 		using ServerProcess server = new ServerProcess();
