@@ -60,8 +60,10 @@ namespace SELSALIO.Game
         public void rootIntention(int intention) {}
         public void rootTop(LGMError error, LGData top) {}
 
+        // The game stops running first: what its model still queues is dropped, not sent.
         public void rootDestroy(bool down)
         {
+            m_gameRun = m_roundRun = false;
             destroy();
         }
 
@@ -127,7 +129,11 @@ namespace SELSALIO.Game
 
         public virtual void rootPlayerLeave(LGMError error)
         {
-            if (error == null) m_model.leaveAsPlayer();
+            if (error == null)
+            {
+                m_gameRun = m_roundRun = false;
+                m_model.leaveAsPlayer();
+            }
             onLeaveAsPlayer(error);
         }
 
@@ -142,7 +148,11 @@ namespace SELSALIO.Game
 
         public void rootWatcherLeave(LGMError error)
         {
-            if (error == null) m_model.leaveAsWatcher();
+            if (error == null)
+            {
+                m_gameRun = m_roundRun = false;
+                m_model.leaveAsWatcher();
+            }
             onLeaveAsWatcher(error);
         }
 
@@ -157,7 +167,11 @@ namespace SELSALIO.Game
 
         public void rootWaiterLeave(LGMError error)
         {
-            if (error == null) m_model.leaveAsWaiter();
+            if (error == null)
+            {
+                m_gameRun = m_roundRun = false;
+                m_model.leaveAsWaiter();
+            }
             onLeaveAsWaiter(error);
         }
 

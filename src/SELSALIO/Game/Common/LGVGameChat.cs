@@ -15,6 +15,7 @@ namespace SELSALIO.Game.Common
         public void show(LGAdapterStandard adapter)
         {
             m_adapter = adapter;
+            find<UIInput>("Message");
             eventSign(LGAdapterStandard.eventChat, onChat);
             onChat(null);
         }

@@ -5,8 +5,8 @@ using SELSALIO.Common;
 namespace SELSALIO.Game.Common.Place
 {
     /// <summary>
-    /// A place at the table: its user (LGVGameUser on the child "User", whose avatar opens the user's
-    /// info), the user's name, the running clock ("Timer"), the score, the "Join" button of a free place
+    /// A place at the table: its user (LGVGameUser on the child "User", renamed User<id>, whose avatar opens
+    /// the user's info), the user's name, the running clock ("Timer"), the score, the "Join" button of a free place
     /// the user may take, and on my place the white button that accepts the game's offer.
     /// </summary>
     public class LGVGamePlace : LGVGameObject
@@ -21,6 +21,7 @@ namespace SELSALIO.Game.Common.Place
             Transform window = transform.Find("User");
             if (window != null)
             {
+                window.name = "User" + m_model.m_id;
                 m_user = window.GetComponent<LGVGameUser>();
                 m_user.create(this, window.gameObject);
             }
