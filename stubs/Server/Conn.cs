@@ -15,6 +15,7 @@ class Conn
     {
         m_client = client;
         m_stream = client.GetStream();
+        client.NoDelay = true;
     }
 
     public void Run()

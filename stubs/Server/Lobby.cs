@@ -77,13 +77,16 @@ static class Lobby
         bool watch = A(cmd, "table", "watch") == "yes";
         if (s.Table == t && watch == t.Watchers.Contains(s)) return Ok(t.Data());
         int place = Array.IndexOf(t.Seats, null);
-        if (watch ? (string)t.Convention.Attribute("observe") != "1" : place < 0) return Error(ErrTableRefused);
+        if (watch ? t.Attr("observe") != "1" : place < 0 || t.Game != null || s.Account.Balance < t.Bet) return Error(ErrTableRefused);
         if (s.Table == t) t.Remove(s);
         else s.Table?.Leave(s);
         if (watch) t.Watchers.Add(s);
         else t.Seats[place] = s;
         s.Table = t;
+        if (watch) t.Push("watcher_add", s, Table.User(s), t.Data());
+        else t.Push("player_add", s, El("place", ("id", place + 1)), Table.User(s), t.Data());
         t.Room.Update("table_update", t);
+        t.CheckOffer();
         return Ok(t.Data());
     }
 
@@ -110,6 +113,8 @@ static class Lobby
         if (t.Seats[0] != s) return Error(ErrTableRefused);
         t.Apply(cmd.Element("convention"));
         t.Room.Update("table_update", t);
-        return Ok(t.Data());
+        var r = t.Enter(s);
+        t.CheckOffer();
+        return r;
     }
 }

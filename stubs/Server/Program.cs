@@ -23,7 +23,7 @@ static class Program
         tcp.Start();
         new Thread(() => HttpLoop(http)) { IsBackground = true }.Start();
         new Thread(() => TcpLoop(tcp)) { IsBackground = true }.Start();
-        using var tick = new Timer(_ => { lock (Lock) Session.Tick(ping, expire); }, null, 1000, 1000);
+        using var tick = new Timer(_ => { lock (Lock) { Session.Tick(ping, expire); Table.Tick(); } }, null, 1000, 1000);
         Console.WriteLine($"server: http 127.0.0.1:{HttpPort} tcp 127.0.0.1:{TcpPort} ping {ping}s expire {expire}s");
 
         // Stops on Ctrl-C or SIGTERM only: stdin may be closed at once under a test or a pipe.

@@ -2,7 +2,7 @@
 using System.Xml.Linq;
 using static Xml;
 
-class Table
+partial class Table
 {
     static int s_count;
 
@@ -32,16 +32,24 @@ class Table
         Key = (string)c.Attribute("key") is string k ? Uri.UnescapeDataString(k) : null;
         c.SetAttributeValue("key", Key == null ? null : "");
         Convention = c;
+        Ready = true;
         int n = (int?)c.Attribute("places") ?? Seats.Length;
         foreach (var s in Seats.Skip(n).Where(s => s != null)) s.Table = null;
         Array.Resize(ref Seats, n);
     }
 
+    // A player's seat is freed before its running game is lost; the others are told.
     public void Remove(Session s)
     {
         int i = Array.IndexOf(Seats, s);
-        if (i >= 0) Seats[i] = null;
-        Watchers.Remove(s);
+        if (i >= 0)
+        {
+            Seats[i] = null;
+            Offered = false;
+            Game?.Lose(i + 1);
+            Push("player_del", null, El("place", ("id", i + 1)), User(s), Data());
+        }
+        else if (Watchers.Remove(s)) Push("watcher_del", null, User(s), Data());
         s.Table = null;
     }
 

@@ -15,6 +15,8 @@ static class Web
         ["/tools/passremind.php"] = Remind,
         ["/auth/index.php"] = SocialKey,
         ["/server/drop"] = Drop,
+        ["/server/table_drop"] = Tables.DropHook,
+        ["/server/nardi"] = Tables.NardiHook,
         ["/cgi-bin/payment.cgi"] = Bank.Payment,
         ["/server/photo"] = Players.AddPhoto,
         ["/server/award"] = Players.AddAward,
