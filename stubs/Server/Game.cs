@@ -18,6 +18,8 @@ abstract class Game
     // The user's <game/> and the table's <game/> in an enter's context.
     public virtual XElement UserGame(int place) => Xml.El("game");
     public virtual XElement GameData(Session to) => Xml.El("game", ("run", 1));
+    // A distributed game's recovery data in an enter's <data/>: its id attribute and RecoverData.
+    public virtual object Recover(Session to) => null;
 
     // Pushes a member re-entering still owes an answer to.
     public virtual void Owed(Session s) { }

@@ -34,6 +34,7 @@ partial class Table
         Convention = c;
         Ready = true;
         int n = (int?)c.Attribute("places") ?? Seats.Length;
+        if (Room.Handle.StartsWith("durak2_teams")) c.SetAttributeValue("places", n = 4);
         foreach (var s in Seats.Skip(n).Where(s => s != null)) s.Table = null;
         Array.Resize(ref Seats, n);
     }

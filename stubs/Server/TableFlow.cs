@@ -32,7 +32,7 @@ partial class Table
         foreach (var s in Members.Where(m => m != except)) Send(s, Cmd(ev, content));
     }
 
-    Game NewGame() => Room.Handle == "nardid" ? new Nardi() : null;
+    Game NewGame() => Room.Handle == "nardid" ? new Nardi() : Room.Handle.StartsWith("durak2_") ? new Durak() : null;
 
     // The answer of /table/enter and of the requests that change the role: table, role and context.
     public XElement Enter(Session s)
@@ -42,7 +42,7 @@ partial class Table
         var users = Seats.Select((x, i) => x == null ? null : new XElement("user", User(x).Attributes(), new XAttribute("places", i + 1),
             Game?.UserGame(i + 1) ?? (Room.Handle == "nardid" ? Nardi.Idle(this, i + 1) : El("game"))));
         return Ok(Data(), El("role", ("value", role), ("place", place)),
-            new XElement("context", new XElement("data", new XElement("users", users), Game?.GameData(s) ?? El("game", ("run", 0)))));
+            new XElement("context", new XElement("data", Game?.Recover(s), new XElement("users", users), Game?.GameData(s) ?? El("game", ("run", 0)))));
     }
 
     // What a member still owes an answer to, pushed again after its enter.
