@@ -105,12 +105,14 @@ static class Lobby
     }
 
     // <table id room handle/><convention .../> from the table's creator (the one in place 1).
-    public static XElement TableConvention(Session s, XElement cmd)
+    public static XElement TableConvention(Session s, XElement cmd) => Tables.H(Convention)(s, cmd);
+
+    static XElement Convention(Session s, XElement cmd)
     {
         if (s == null) return Error(ErrSession);
         var t = Table.Find(A(cmd, "table", "id"));
         if (t == null || cmd.Element("convention") == null) return Error(ErrNotFound);
-        if (t.Seats[0] != s) return Error(ErrTableRefused);
+        if (t.Seats[0] != s || t.Game != null) return Error(ErrTableRefused);
         t.Apply(cmd.Element("convention"));
         t.Room.Update("table_update", t);
         var r = t.Enter(s);
