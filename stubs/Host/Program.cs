@@ -104,16 +104,17 @@ public static class Program
 		if (scene == null)
 			return null;
 		foreach (T item in scene.GetComponentsInChildren<T>(false))
-			if (item.gameObject.name == name)
+			if (item.gameObject.name == name || path(scene, item.transform) == name)
 				return item;
 		foreach (GameObject modal in modals())
 			foreach (T item in modal.GetComponentsInChildren<T>(false))
-				if (item.gameObject.name == name)
+				if (item.gameObject.name == name || path(modal, item.transform) == name)
 					return item;
 		return null;
 	}
 
-	// A touch on a button calls the handler it is wired to: on the top scene, or on a component of the named object in it.
+	// A touch on a button calls the handler it is wired to: on the top scene, or on a component of the named object in it
+	// (a name, or parent/name as show prints it).
 	private static void tap(string handler, string objectName)
 	{
 		GameObject scene = top();
@@ -160,7 +161,7 @@ public static class Program
 		return list.ToArray();
 	}
 
-	// The renderer's stand-in: the top scene's name and the text of its active labels and inputs, then the modals'.
+	// The renderer's stand-in: the top scene's name, the text of its active labels and inputs and its pictures' sizes, then the modals'.
 	public static string show()
 	{
 		StringBuilder text = new StringBuilder();
@@ -185,6 +186,9 @@ public static class Program
 		foreach (UILabel label in root.GetComponentsInChildren<UILabel>(false))
 			if (!string.IsNullOrEmpty(label.text) && label.GetComponents<UIInput>().Length == 0)
 				text.Append("  ").Append(path(root, label.transform)).Append(": ").Append(label.text).Append('\n');
+		foreach (UITexture picture in root.GetComponentsInChildren<UITexture>(false))
+			if (picture.mainTexture != null && picture.mainTexture.width > 0)
+				text.Append("  ").Append(path(root, picture.transform)).Append(": picture ").Append(picture.mainTexture.width).Append('x').Append(picture.mainTexture.height).Append('\n');
 	}
 
 	private static string path(GameObject root, Transform item)

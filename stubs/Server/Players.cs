@@ -6,8 +6,8 @@ using static Xml;
 
 static class Players
 {
-    // The answers' elements, kept as they are given: <photo id title file user/>, <gift|award id gift_id|award_id user_id_to ...>.
-    static readonly List<XElement> s_photos = new(), s_gifts = new(), s_awards = new();
+    // The answers' elements, kept as they are given: <gift|award id gift_id|award_id user_id_to ...>.
+    static readonly List<XElement> s_gifts = new(), s_awards = new();
 
     // id, name, unit (days), unit_def, unit_min, unit_max (counts of units), unit_price (points a unit).
     static readonly XElement[] s_catalog =
@@ -33,18 +33,10 @@ static class Players
         var u = a.Block();
         u.SetAttributeValue("login", null);
         u.SetAttributeValue("password", null);
-        u.SetAttributeValue("photos", Of(s_photos, "user", a).Count());
+        u.SetAttributeValue("photos", Photos.All.Count(p => p.User == a.Id));
         return Ok(u);
     }
 
-    public static XElement PhotoList(Session s, XElement cmd)
-    {
-        if (s == null) return Error(ErrSession);
-        var a = User(A(cmd, "user", "id"));
-        return a == null ? Error(ErrNotFound) : Ok(new XElement("photos", Of(s_photos, "user", a).Select(p => El("photo", ("id", p.Attribute("id").Value)))));
-    }
-
-    public static XElement PhotoInfo(Session s, XElement cmd) => ById(s, s_photos, A(cmd, "photo", "id"));
     public static XElement GiftInfo(Session s, XElement cmd) => ById(s, s_gifts, A(cmd, "gift", "id"));
     public static XElement AwardInfo(Session s, XElement cmd) => ById(s, s_awards, A(cmd, "award", "id"));
 
@@ -89,10 +81,9 @@ static class Players
     {
         var a = User(req.QueryString["user"]);
         if (a == null) return Error(ErrNotFound);
-        int id = s_photos.Count + 1;
-        var p = El("photo", ("id", id), ("title", Enc(req.QueryString["title"])), ("file", $"{Hex(4)}_{id}.jpg"), ("user", a.Id));
-        s_photos.Add(p);
-        return Ok(p);
+        var p = new Photo { Id = Photos.NextId(), User = a.Id, Title = req.QueryString["title"] ?? "" };
+        Photos.All.Add(p);
+        return Ok(El("photo", ("id", p.Id)));
     }
 
     // Not the client's: /server/award?user=ID&award=N&period=D gives the user an award, pushed as /contact/user_award.
