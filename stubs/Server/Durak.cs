@@ -1,4 +1,5 @@
 // Stand-in for the game's server: Durak at a table, a distributed game: the relay of its messages, shuffles, random numbers, votes, recovery data, the result (GAME-PROTOCOL.md §7).
+using System.Net;
 using System.Xml.Linq;
 using static Xml;
 
@@ -79,13 +80,23 @@ class Durak : Game
         return Ok();
     }
 
-    // A permutation of the deck's indexes 0..size-1, for the one who asks.
+    // A permutation of the deck's indexes 0..size-1, for the one who asks (the hook's, once, if it set one).
     public XElement Shuffle(Session s, XElement cmd)
     {
         if (!int.TryParse(A(cmd, "shuffle", "size"), out int n) || n < 1 || Place(s) == 0) return Error(ErrTableRefused);
         var order = Enumerable.Range(0, n).ToArray();
         s_rnd.Shuffle(order);
+        if (Decks.Remove(Table.Id, out string deck)) return Ok(El("shuffle", ("data", deck)));
         return Ok(El("shuffle", ("data", string.Join(",", order))));
+    }
+
+    // Not the client's: GET /server/durak?table=ID&deck=i0,i1,.. is the answer of the table's next shuffle.
+    public static readonly Dictionary<int, string> Decks = new();
+    public static XElement Hook(HttpListenerRequest req, XElement body)
+    {
+        if (!int.TryParse(req.QueryString["table"], out int id) || req.QueryString["deck"] == null) return Error(ErrBadRequest);
+        Decks[id] = req.QueryString["deck"];
+        return Ok();
     }
 
     // size numbers of 0..max-1.

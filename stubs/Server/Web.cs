@@ -16,6 +16,7 @@ static class Web
         ["/auth/index.php"] = SocialKey,
         ["/server/table_drop"] = Tables.DropHook,
         ["/server/nardi"] = Tables.NardiHook,
+        ["/server/durak"] = Durak.Hook,
         ["/server/drop"] = Drop,
         ["/cgi-bin/payment.cgi"] = Bank.Payment,
         ["/server/photo"] = Players.AddPhoto,

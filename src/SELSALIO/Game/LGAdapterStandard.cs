@@ -16,7 +16,8 @@ namespace SELSALIO.Game
     {
         static readonly string[] s_pushes = { "player_add", "player_del", "watcher_add", "watcher_del", "game_offer",
             "game_accept", "game_begin", "round_begin", "turn_offer", "turn_make", "round_end", "game_end", "chat",
-            "receive", "voting_start", "voting_accept", "voting_decline", "voting_close", "error" };
+            "receive", "voting_start", "voting_accept", "voting_decline", "voting_close", "voting_drop", "voting_custom",
+            "recover_saved", "error" };
 
         public static string eventChat = "/event/game/chat";
 
@@ -222,19 +223,16 @@ namespace SELSALIO.Game
                 onDistributedPush(distributed, push, d, p);
         }
 
-        // <from id/> + message; <voting subject/> + data; <place id/>; <voting result/>
+        // the message; <voting subject/> + data; <place id/>; <voting subject result/>; <recover sid/>
         void onDistributedPush(LGGameDistributedBase game, string push, LGData d, LGMPlace p)
         {
-            if (push == "receive") game.rootReceive(null, d.node(1));
+            if (push == "receive") game.rootReceive(null, d.node(0));
+            else if (push == "recover_saved") game.rootSaveRecoverData(null, d.attrInt("recover.sid"));
+            else if (push == "voting_drop") game.rootVotingDrop(null);
+            else if (push == "voting_custom") onChainAnswer(d.attrStr("voting.subject"), d.attrInt("voting.result"));
             else if (push == "voting_accept") game.rootVotingAccept(null, p);
             else if (push == "voting_decline") game.rootVotingDecline(null, p);
-            else if (push == "voting_close")
-            {
-                string subject = d.attrStr("voting.subject");
-                game.rootVotingClose(d.attrInt("voting.result"));
-                if (m_chain != null && m_chain.subject == subject && d.attrInt("voting.result") == 1)
-                    m_chain.passed();
-            }
+            else if (push == "voting_close") game.rootVotingClose(d.attrInt("voting.result"));
             else if (push == "voting_start")
             {
                 LGData data = d.node(1);
@@ -277,16 +275,26 @@ namespace SELSALIO.Game
         void onChainVote(LGEvent e)
         {
             m_chain = (LGGameCommandChain)e.m_data;
-            LGData chain = new LGData("chain");
-            chain.attrAddInt("place", m_chain.m_place);
-            gameVotingCustom(chain, m_chain.subject);
+            gameVotingCustom(null, m_chain.subject);
         }
 
+        // The suggestion is withdrawn (the state moved on).
         void onChainClose(LGEvent e)
         {
             if (m_chain == e.m_data)
-                gameVotingDrop();
+                send("voting_drop", onAnswer, node("voting", "subject", m_chain.subject));
             m_chain = null;
+        }
+
+        // result 1: the one responsible did not act, the chain does; else (done, or refused) it drops its reaction.
+        void onChainAnswer(string subject, int result)
+        {
+            LGGameCommandChain chain = m_chain;
+            if (chain == null || chain.subject != subject)
+                return;
+            m_chain = null;
+            if (result == 1) chain.passed();
+            else chain.closeVoting();
         }
         #endregion
 
@@ -394,7 +402,15 @@ namespace SELSALIO.Game
         public void gameVotingSurrender(LGData result) { voting("surrender", result); }
         public void gameVotingRoundEnd(LGData result) { voting("round_end", result); }
         public void gameVotingEnd(LGData result) { voting("game_end", result); }
-        public void gameVotingCustom(LGData data, string subject) { voting(subject, data); }
+        // The command chain's suggestion: its answer, and later a voting_custom push, go to the chain.
+        public void gameVotingCustom(LGData data, string subject)
+        {
+            send("voting_custom", (LGEvent e) =>
+            {
+                if (((LGSessionRequest)e.m_data).isError())
+                    onChainAnswer(subject, 0);
+            }, node("voting", "subject", subject), data);
+        }
         public void gameVotingDrop() { send("voting_drop", onAnswer); }
         public void gameVotingAccept() { send("voting_accept", onAnswer); }
         public void gameVotingDecline() { send("voting_decline", onAnswer); }
@@ -415,7 +431,13 @@ namespace SELSALIO.Game
             return true;
         }
 
-        public bool gameStartTimerForPlace(LGMPlace place) { place.m_running = true; return true; }
+        // A clock that starts again starts a new turn.
+        public bool gameStartTimerForPlace(LGMPlace place)
+        {
+            if (!place.m_running) place.m_currentTurnTime = place.m_turnTime;
+            place.m_running = true;
+            return true;
+        }
         public void gameStopTimerForPlace(LGMPlace place) { place.m_running = false; }
         public bool gameIsTimerRunningForPlace(LGMPlace place) { return place.m_running; }
         public int gameCurrentTurnTimeForPlace(LGMPlace place) { return place.m_currentTurnTime; }

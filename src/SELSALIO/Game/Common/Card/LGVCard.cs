@@ -4,9 +4,9 @@ using SELSALIO.Common;
 namespace SELSALIO.Game.Common.Card
 {
     /// <summary>
-    /// A card's view, named Card<id>; its label "Face" shows the card (e.g. 10H) unless it lies face down
-    /// (disclosed: the card is unknown). A touch selects a card of the active hand, or drops the selected
-    /// card on a free target of the field.
+    /// A card's view, named Card<id>; its label shows the card (e.g. 10H) where its collection shows cards
+    /// face up, unless the card is unknown (disclosed). A touch selects a card of the active hand, or drops
+    /// the selected card on a free target of the field.
     /// </summary>
     public class LGVCard : LGVActiveObject
     {
@@ -50,10 +50,15 @@ namespace SELSALIO.Game.Common.Card
             set { _disclosed = value; update(); }
         }
 
+        public static string face(LGMCard c)
+        {
+            return c != null && c.m_id != 0 ? s_values[(int)c.m_value] + s_suits[(int)c.m_suit] : string.Empty;
+        }
+
         public virtual void update()
         {
-            LGMCard c = _m_model;
-            find<UILabel>("Face").text = c != null && !_disclosed && c.m_id != 0 ? s_values[(int)c.m_value] + s_suits[(int)c.m_suit] : string.Empty;
+            bool up = m_collection == null || m_collection.faceUp();
+            GetComponent<UILabel>().text = up && !_disclosed ? face(_m_model) : string.Empty;
         }
 
         public void clear()

@@ -7,7 +7,8 @@ namespace SELSALIO.Game.Common.Card
 {
     /// <summary>
     /// The view of a collection of cards (deck, field, trash, hands): placed at a template widget, it shows
-    /// its model's cards (restore), making the views the cards lack.
+    /// its model's cards in order (restore), making the views the cards lack, face up or down, and its
+    /// label "Count" the number of cards where they lie face down.
     /// </summary>
     public class LGVCardCollection : LGVGameObject
     {
@@ -32,8 +33,10 @@ namespace SELSALIO.Game.Common.Card
             return v;
         }
 
+        // A view that left the cards without going to another collection (e.g. the deck's last card made the trump) goes.
         public virtual void restore()
         {
+            List<LGVCard> old = new List<LGVCard>(m_views);
             m_views.Clear();
             foreach (LGMCard c in m_model.cards())
             {
@@ -43,11 +46,23 @@ namespace SELSALIO.Game.Common.Card
                     continue;
                 }
                 LGVCard v = c.m_view != null ? c.m_view : LGVCard.card(m_cardPrefab, m_owner);
-                v.m_model = c;
                 v.m_collection = this;
+                v.m_model = c;
                 v.transform.parent = transform;
                 m_views.Add(v);
             }
+            foreach (LGVCard v in old)
+                if (v != null && !m_views.Contains(v) && (v.m_model == null || v.m_model.location() == m_model))
+                    v.destroy();
+            labels();
+        }
+
+        public virtual bool faceUp() { return false; }
+
+        protected virtual void labels()
+        {
+            if (!faceUp())
+                find<UILabel>("Count").text = m_model.cardCountNoGap().ToString();
         }
 
         public void clean()
@@ -56,6 +71,7 @@ namespace SELSALIO.Game.Common.Card
                 if (v != null && v.m_model == null)
                     v.destroy();
             m_views.Clear();
+            labels();
         }
 
         public void cleanImmediate()

@@ -15,6 +15,17 @@ namespace SELSALIO.Game.Common.Card
             return make<LGVCardField>(model, prefab, owner, owner.find<UIWidget>(template).transform.localPosition, template, cardPrefab);
         }
 
+        public override bool faceUp() { return true; }
+
+        // The label "Pairs": each attack card and what beats it, e.g. "8D/9D 7C/-".
+        protected override void labels()
+        {
+            string pairs = string.Empty;
+            for (int i = 0; i < m_model.cardCount(); i += 2)
+                pairs += (i > 0 ? " " : string.Empty) + LGVCard.face(m_model.cardAt(i)) + "/" + (i + 1 < m_model.cardCount() && m_model.cardAt(i + 1) != null ? LGVCard.face(m_model.cardAt(i + 1)) : "-");
+            find<UILabel>("Pairs").text = pairs;
+        }
+
         public List<LGVCard> cards()
         {
             return m_views;

@@ -22,6 +22,8 @@ namespace SELSALIO.Game.Common.Card
             return hand;
         }
 
+        public override bool faceUp() { return true; }
+
         public IEnumerable<LGVCard> cards()
         {
             foreach (LGVCard v in m_views)

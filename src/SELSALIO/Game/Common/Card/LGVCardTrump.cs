@@ -28,8 +28,8 @@ namespace SELSALIO.Game.Common.Card
         {
             base.update();
             if (!m_showCard)
-                find<UILabel>("Face").text = string.Empty;
-            find<UILabel>("Suit").text = m_showSuit && m_model != null ? m_model.m_suit.ToString().Substring(11) : string.Empty;
+                GetComponent<UILabel>().text = string.Empty;
+            find<UILabel>("Suit").text = m_showSuit && m_model != null && !disclosed ? m_model.m_suit.ToString().Substring(10) : string.Empty;
         }
     }
 }

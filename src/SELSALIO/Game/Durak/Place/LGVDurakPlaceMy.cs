@@ -89,6 +89,8 @@ namespace SELSALIO.Game.Durak.Place
 
         public void updateDurak()
         {
+            if (m_hand == null || (m_game.m_model as LGMDurak).getAvail() == null)
+                return;
 			logMsg("Update Avail" + (m_game.m_model as LGMDurak).getAvail().Count);
             bool available = false;
             foreach (LGVCard v in m_hand.cards())
