@@ -449,11 +449,11 @@ namespace SELSALIO.Game.Durak
 
 			while (m_queue.Count > 0) {
 				if(m_queue[0] < 0) {
-					passMake(-m_queue[0] - 1);
-				} else if(m_queue[0] > 1000) {
-					turnMake(m_queue[0] / 1000, (m_queue[0] % 1000) / 10, m_queue[0] % 10);
+					passMake(-m_queue[0]);
+				} else if(m_queue[0] >= 1000) {
+					turnMake(m_queue[0] / 1000, (m_queue[0] % 1000) / 10, m_queue[0] % 10 + 1);
 				} else {
-					takeMake(m_queue[0] - 1);
+					takeMake(m_queue[0]);
 				}
 				m_queue.RemoveAt (0);
 			}
@@ -1337,7 +1337,7 @@ namespace SELSALIO.Game.Durak
 			m_next = myLastNext;
 			m_current = myLastCurrent;
 			for(int ctr = 0; ctr < m_field.cardCount(); ctr++) {
-				if(m_field.cardAt(ctr).m_value == card.m_value) {
+				if(m_field.cardAt(ctr) != null && m_field.cardAt(ctr).m_value == card.m_value) {
 					return true;
 				}
 			}

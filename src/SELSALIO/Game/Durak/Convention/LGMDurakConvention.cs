@@ -117,6 +117,8 @@ namespace SELSALIO.Game.Durak.Convention
 				m_rules = 1;
 				m_deck = 1;
             }
+            if (m_team)
+                m_placeCount = 4;
         }
 
         public override bool team()
