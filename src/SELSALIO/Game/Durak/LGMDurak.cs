@@ -220,6 +220,7 @@ namespace SELSALIO.Game.Durak
 				}
 				(m_adapterHelper as LGADurak).m_state = 2;
 				beginGame (data);
+				saveRecoverData ();
 			} else if(data.name() == "Turn")
 			{
 				int card = data.attrInt("card");

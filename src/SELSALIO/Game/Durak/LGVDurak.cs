@@ -105,7 +105,13 @@ namespace SELSALIO.Game.Durak
         }
 
         // override
-        protected sealed override void onDestroy() {}
+        protected sealed override void onDestroy()
+        {
+            foreach (LGVGameObject v in new LGVGameObject[] { m_trump, m_deck, m_trash, m_field })
+                if (v != null)
+                    NGUITools.Destroy(v.gameObject);
+            m_durak = null;
+        }
 
         // override
 		protected sealed override void onLoadRecoverData(LGData data, bool immediate)

@@ -59,6 +59,13 @@ namespace SELSALIO.Game.Common.Card
 
         public virtual bool faceUp() { return false; }
 
+        // Cards also leave by hand (the deck's last card made the trump): the labels follow every frame.
+        void Update()
+        {
+            if (m_model != null)
+                labels();
+        }
+
         protected virtual void labels()
         {
             if (!faceUp())

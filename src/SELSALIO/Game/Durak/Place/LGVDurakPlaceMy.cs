@@ -67,7 +67,12 @@ namespace SELSALIO.Game.Durak.Place
         }
 
         // override
-        protected sealed override void onDestroy() {}
+        protected sealed override void onDestroy()
+        {
+            if (m_hand != null)
+                NGUITools.Destroy(m_hand.gameObject);
+            m_hand = null;
+        }
 
 		// override
 		protected sealed override void onGameEnd()
