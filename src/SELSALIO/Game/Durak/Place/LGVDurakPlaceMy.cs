@@ -67,7 +67,12 @@ namespace SELSALIO.Game.Durak.Place
         }
 
         // override
-        protected sealed override void onDestroy() {}
+        protected sealed override void onDestroy()
+        {
+            if (m_hand != null)
+                NGUITools.Destroy(m_hand.gameObject);
+            m_hand = null;
+        }
 
 		// override
 		protected sealed override void onGameEnd()
@@ -89,6 +94,8 @@ namespace SELSALIO.Game.Durak.Place
 
         public void updateDurak()
         {
+            if (m_hand == null || (m_game.m_model as LGMDurak).getAvail() == null)
+                return;
 			logMsg("Update Avail" + (m_game.m_model as LGMDurak).getAvail().Count);
             bool available = false;
             foreach (LGVCard v in m_hand.cards())
