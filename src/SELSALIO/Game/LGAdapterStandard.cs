@@ -50,6 +50,12 @@ namespace SELSALIO.Game
             m_game.rootCreate(this);
             m_role = string.Empty;
             m_path = "/" + m_name + "/" + m_table.m_room + "/" + m_table.m_id + "/";
+            listen();
+        }
+
+        // The table's pushes, the votes of the game's command chain and the clocks; then the user's role.
+        void listen()
+        {
             foreach (string push in s_pushes)
                 eventSign(m_path + push, onPush);
             eventSign(LGGameCommandChain.eventVote, onChainVote);
@@ -86,7 +92,8 @@ namespace SELSALIO.Game
         public void showGame() { if (m_game != null) m_game.rootShow(); }
         public void hideGame() { if (m_game != null) m_game.rootHide(); }
 
-        // The table's pushes stop while the app sleeps; on waking the game is made again from /table/enter.
+        // The table's pushes stop while the app sleeps; on waking the game is entered again (made again if it
+        // was to be replaced) from /table/enter.
         public void sleepGame()
         {
             if (m_game == null)
@@ -102,12 +109,9 @@ namespace SELSALIO.Game
                 return false;
             if (!m_game.m_replace)
             {
-                foreach (string push in s_pushes)
-                    eventSign(m_path + push, onPush);
-                gameRequest("enter", null, true);
+                listen();
                 return true;
             }
-            m_role = string.Empty;
             m_game.rootDestroy(false);
             make();
             return true;
