@@ -4,7 +4,7 @@ namespace SELSALIO.Game.Common.Card
 {
     /// <summary>
     /// The table's field: attack and beat cards in pairs; the free targets a selected card may go to
-    /// are card views with no model in cards() (named Target<index>).
+    /// are card views with no model in cards() (named Target<index>, showing what a card put there does).
     /// </summary>
     public class LGVCardField : LGVCardCollection
     {
@@ -37,6 +37,7 @@ namespace SELSALIO.Game.Common.Card
                 if (m_views[i] != null && m_views[i].m_model == null)
                 {
                     m_views[i].name = "Target" + i;
+                    m_views[i].GetComponent<UILabel>().text = i % 2 == 1 ? "beat " + LGVCard.face(m_model.cardAt(i - 1)) : "attack";
                     m_views[i].transform.parent = transform;
                 }
         }
