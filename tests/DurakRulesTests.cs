@@ -65,9 +65,9 @@ public class DurakRulesTests : IDisposable
 
 	// A game late in its course, as its recovery data brings it: the hands, the trump (the deck is out), who attacks
 	// (current) and defends (next), 1..N; the places already out with their order, e.g. "3:1".
-	private LGMDurak position(string[] hands, string trump, int current, int next, string winners = "", Action early = null)
+	private LGMDurak position(string[] hands, string trump, int current, int next, string winners = "", Action early = null, int type = 1)
 	{
-		table(1, 36, hands.Length, false);
+		table(type, 36, hands.Length, false);
 		early?.Invoke();
 		string users = string.Concat(hands.Select((h, i) => "<user" + i + " " + string.Concat(h.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select((c, j) => "c" + j + "=\"" + card(c) + "\" ")) + "/>"));
 		string avail = string.Concat(hands[current - 1].Split(' ').Select((c, j) => "c" + (2 * j) + "=\"" + card(c) + "\" c" + (2 * j + 1) + "=\"0\" "));
@@ -298,5 +298,33 @@ public class DurakRulesTests : IDisposable
 		Assert.Equal("9C", hand(1));
 		Assert.Equal("7S 8S", hand(2));
 		Assert.Equal(2, m_game.m_trash.cardCount());
+	}
+
+	// Teams: the defender's partner (places 1 and 3, 2 and 4 play together) may not throw in.
+	[Fact]
+	public void theDefendersPartnerMayNotThrowIn()
+	{
+		deal(1, 36, new[] { "6H 7S 8S 9S TS JS", "QS QC QD KS KC KD", "7D 8D 9D TD JD AD", "7C 8C 9C TC JC AC" }, "AH", "", true);
+		turn("7S", 0, 1);
+		Assert.Contains(card("7D"), m_game.getAvail().Keys);
+		Assert.DoesNotContain(card("7C"), m_game.getAvail().Keys);
+		turn("7C", 2, 4);
+		Assert.Equal("7S -", field());
+		turn("7D", 2, 3);
+		Assert.Equal("7S - 7D -", field());
+	}
+
+	// After a take the throw-ins stop at as many cards as the defender holds; dozavala lets them go on.
+	[Theory]
+	[InlineData(1, "7S - 7C -")]
+	[InlineData(3, "7S - 7C - 7D -")]
+	public void dozavalaThrowsInPastTheDefendersHand(int type, string after)
+	{
+		position(new[] { "7S 7C 7D 8H", "9D 9C" }, "6H", 1, 2, "", null, type);
+		turn("7S", 0, 1);
+		take(2);
+		turn("7C", 2, 1);
+		turn("7D", 4, 1);
+		Assert.Equal(after, field());
 	}
 }
