@@ -431,10 +431,10 @@ namespace SELSALIO.Game
             return true;
         }
 
-        // A clock that starts again starts a new turn.
+        // A distributed game's clock that starts again starts a new turn (a centralized one has the server's times).
         public bool gameStartTimerForPlace(LGMPlace place)
         {
-            if (!place.m_running) place.m_currentTurnTime = place.m_turnTime;
+            if (!place.m_running && m_game is LGGameDistributedBase) place.m_currentTurnTime = place.m_turnTime;
             place.m_running = true;
             return true;
         }
