@@ -114,37 +114,70 @@ public class DurakTests
 		Assert.Contains("/table/voting_custom", log);
 	}
 
-	// Job 2: a whole game: attack, beat, throw in, take, the refills, place 1 out of cards, the votes, its win of the bet.
+	// A touch of a card to throw in after a take, then the next one; the last one ends the turn at once (nothing left to add).
+	private static void throwIn(HostProcess who, params string[] cards)
+	{
+		for (int i = 0; i < cards.Length - 1; i++)
+			play(who, card(who, cards[i]), who, "Field/Card" + cards[i] + ": ");
+		who.send(card(who, cards[cards.Length - 1]));
+	}
+
+	// Job 2: a whole game of three at 24 cards: attack, take, throw in, the refills, beat and done; place 3 runs out of
+	// cards and leaves the game by the miss vote, the other two play on, place 2 runs out, the end vote, the bets shared.
 	[Fact]
 	public void aWholeGameOfPodkidnoyEndsWithTheFoolPaying()
 	{
 		using ServerProcess server = new ServerProcess();
 		using HostProcess a = new HostProcess(server);
 		using HostProcess b = new HostProcess(server);
-		podkidnoy(server, a, b);
-		play(a, card(a, "8"), b, "Field/Pairs: 9S/-");
-		play(b, card(b, "10"), a, "Field/Pairs: 9S/JS");
-		play(a, card(a, "21"), b, "ButtonRed/UILabel: Take");
-		play(b, "tap onButtonRedTouch PlaceMy", a, "MyHand/Card34");
-		play(a, card(a, "34"), b, "Deck/Count: 8");
-		foreach (string[] round in new[] { new[] { "9", "22", "35", "48", "Deck/Count: 4" }, new[] { "36", "23", "49", "Deck/Count: 1" },
-			new[] { "12", "38", "25", "Deck/Count: 0" }, new[] { "37", "24", "11", "Place1Hand/Count: 2" }, new[] { "39", "Place1Hand/Count: 1" } })
+		using HostProcess c = new HostProcess(server);
+		logOn(a);
+		logOn(b);
+		logOn(c);
+		create(a, "Podkidnoy", "tap onPlacesTouch LGVDurakConvention", "wait 1", "tap onNextTouch LGVPicker", "tap onDoneTouch LGVPicker", "wait 1",
+			"tap onGameTypeTouch LGVDurakConvention", "wait 1", "tap onNextTouch LGVPicker", "tap onDoneTouch LGVPicker", "wait 1");
+		deal(server, 24, "JS JC JD JH AS AC", "QS QC QD QH KD KH", "9S 9C 9D 9H KS KC", "AH", "TS TC TD TH AD");
+		join(b, "Podkidnoy");
+		b.showUntil("PlaceMy/Name");
+		join(c, "Podkidnoy");
+		foreach (HostProcess p in new[] { c, b, a })
 		{
-			play(a, card(a, round[0]), b, "ButtonRed/UILabel: Take");
-			b.send("tap onButtonRedTouch PlaceMy");
-			for (int i = 1; i < round.Length - 2; i++)
-				play(a, card(a, round[i]), a, "Field/Card" + round[i] + ": ");
-			if (round.Length > 2)
-				a.send(card(a, round[round.Length - 2]));
-			Assert.Contains(round[round.Length - 1], b.showUntil(round[round.Length - 1]));
+			p.showUntil("ButtonWhite/UILabel: Start");
+			p.send("tap onButtonWhiteTouch PlaceMy");
 		}
-		play(a, card(a, "47"), b, "Field/Pairs: 9H/-");
-		b.send(card(b, "48"));
-		Assert.Contains("Bank/UILabel: 1 025", a.showUntil("Bank/UILabel: 1 025"));
-		string screen = b.showUntil("Bank/UILabel: 975");
-		Assert.Contains("LGVDurak/Result: quick1 win +25; quick2 lose -25", screen);
-		Assert.Contains("/table/voting id=", server.log());
-		Assert.Contains("game over, cash 2500 -2500", server.log());
+		c.showUntil("Place2Hand/Count: 6");
+
+		play(c, card(c, "8"), a, "ButtonRed/UILabel: Take");
+		a.send("tap onButtonRedTouch PlaceMy");
+		throwIn(c, "21", "34", "47");
+		Assert.Contains("Place1Hand/Count: 10", b.showUntil("Deck/Count: 1"));
+		play(b, card(b, "11"), c, "Field/Pairs: QS/-");
+		play(c, card(c, "12"), b, "Field/Pairs: QS/KS");
+		play(b, card(b, "24"), c, "Field/Pairs: QS/KS QC/-");
+		play(c, card(c, "25"), b, "ButtonGreen/UILabel: Done");
+		play(b, "tap onButtonGreenTouch PlaceMy", c, "Trash/Count: 4");
+		Assert.Contains("Trump/Suit: Hearts", b.showUntil("MyHand/Card52: AH"));
+
+		play(c, card(c, "9"), a, "ButtonRed/UILabel: Take");
+		a.send("tap onButtonRedTouch PlaceMy");
+		throwIn(c, "22", "35", "48");
+		Assert.Contains("Place3/Score: 1", a.showUntil("Place3/Score: 1"));
+		foreach (string[] pair in new[] { new[] { "37", "50", "4" }, new[] { "38", "51", "2" }, new[] { "39", "52", "0" } })
+		{
+			play(b, card(b, pair[0]), a, "ButtonRed/UILabel: Take");
+			a.send("tap onButtonRedTouch PlaceMy");
+			b.send(card(b, pair[1]));
+			if (pair[2] != "0")
+				a.showUntil("Place2Hand/Count: " + pair[2]);
+		}
+		string screen = c.showUntil("Bank/UILabel: 1 035");
+		Assert.Contains("LGVDurak/Result: quick1 lose -25; quick2 lose -10; quick3 win +35", screen);
+		Assert.Contains("Bank/UILabel: 975", a.showUntil("Bank/UILabel: 975"));
+		Assert.Contains("Bank/UILabel: 990", b.showUntil("Bank/UILabel: 990"));
+		string log = server.log();
+		Assert.Matches(@"/table/voting id=\d+ user=3 -> ok", log);
+		Assert.Matches(@"/table/voting id=\d+ user=[12] -> ok", log);
+		Assert.Contains("game over, cash -2500 -1000 3500", log);
 	}
 
 	// Job 3: perevodnoy. Place 1 calls a beaten turn done; place 2 attacks, place 1 passes it on with a trump of the same value
