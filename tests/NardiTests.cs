@@ -151,7 +151,7 @@ public class NardiTests
 		}
 	}
 
-	[Fact(Skip = "after LGSError over a full table, the watch tap comes during the slide back and is lost: open in issue 6")]
+	[Fact]
 	public void aThirdPlayerCannotJoinTheFullTableButWatchesTheMoves()
 	{
 		using ServerProcess server = new ServerProcess();
@@ -164,6 +164,7 @@ public class NardiTests
 			Assert.Contains("scene LGSError", c.showUntil("scene LGSError"));
 			c.send("back");
 			c.showUntil("scene LGSQuick");
+			c.send("wait 1");
 			Assert.Contains("Place2/Name: quick2", join(c, "onTableWatch"));
 			Assert.True(wait(() => a.output().Contains("pathAdd") || b.output().Contains("pathAdd")));
 			bool aFirst = a.output().Contains("pathAdd");

@@ -148,7 +148,7 @@ public class TableListTests
 	}
 
 	// Play and watch open LGSGame; a private table asks its password first.
-	[Fact(Skip = "since LGSGame joins for real, the seat after play and back is not free again when the password is asked: open in issue 5/6")]
+	[Fact]
 	public void playWatchAndAPrivateTableOpenTheGame()
 	{
 		using ServerProcess server = new ServerProcess();

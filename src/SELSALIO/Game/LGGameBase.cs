@@ -102,7 +102,7 @@ namespace SELSALIO.Game
         }
 
         // data is the table's enter: <table><convention/></table><role/><context><data><users/><game run/></data></context>
-        // (a distributed game's recovery data, <data id><RecoverData/></data>, would come beside the context)
+        // (a distributed game's recovery data comes in the context's data: <data id><RecoverData/>...</data>)
         LGMGameContext enter(LGMTable table, LGData data, int joinType, bool waiter)
         {
             m_table = table;
@@ -124,8 +124,8 @@ namespace SELSALIO.Game
             LGMGameContext c = enter(table, data, 1, false);
             m_myPlace = place.m_id;
             m_model.enterAsPlayer(c);
-            onAnalyseTableData(data);
-            onEnterAsPlayer(error, table, data);
+            onAnalyseTableData(data.node("context"));
+            onEnterAsPlayer(error, table, data.node("context"));
         }
 
         public virtual void rootPlayerLeave(LGMError error)
@@ -143,8 +143,8 @@ namespace SELSALIO.Game
             LGMGameContext c = enter(table, data, 2, false);
             m_myPlace = 0;
             m_model.enterAsWatcher(c);
-            onAnalyseTableData(data);
-            onEnterAsWatcher(error, table, data);
+            onAnalyseTableData(data.node("context"));
+            onEnterAsWatcher(error, table, data.node("context"));
         }
 
         public void rootWatcherLeave(LGMError error)
@@ -162,8 +162,8 @@ namespace SELSALIO.Game
             LGMGameContext c = enter(table, data, 0, true);
             m_myPlace = 0;
             m_model.enterAsWaiter(c);
-            onAnalyseTableData(data);
-            onEnterAsWaiter(error, table, data);
+            onAnalyseTableData(data.node("context"));
+            onEnterAsWaiter(error, table, data.node("context"));
         }
 
         public void rootWaiterLeave(LGMError error)
