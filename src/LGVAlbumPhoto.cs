@@ -11,11 +11,7 @@ public class LGVAlbumPhoto : LGVObject
 
 	public static LGVAlbumPhoto albumPhoto(UIWidget placeholder)
 	{
-		GameObject go = NGUITools.AddChild(placeholder.gameObject, Resources.Load(LGApplication.getPathToPrefab("LGVAlbumPhoto")) as GameObject);
-		UIWidget widget = go.GetComponent<UIWidget>();
-		widget.width = placeholder.width;
-		widget.height = placeholder.height;
-		return go.GetComponent<LGVAlbumPhoto>();
+		return placed<LGVAlbumPhoto>(placeholder, "LGVAlbumPhoto");
 	}
 
 	public void setLabel(string s)

@@ -15,11 +15,7 @@ public class LGVAvatar : LGVObject
 
 	public static LGVAvatar avatar(UIWidget placeholder)
 	{
-		GameObject go = NGUITools.AddChild(placeholder.gameObject, Resources.Load(LGApplication.getPathToPrefab("User/LGVAvatar")) as GameObject);
-		UIWidget widget = go.GetComponent<UIWidget>();
-		widget.width = placeholder.width;
-		widget.height = placeholder.height;
-		return go.GetComponent<LGVAvatar>();
+		return placed<LGVAvatar>(placeholder, "User/LGVAvatar");
 	}
 
 	public void setBGAlpha(float a)

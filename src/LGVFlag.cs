@@ -8,11 +8,7 @@ public class LGVFlag : LGVObject
 {
 	public static LGVFlag flag(UIWidget placeholder)
 	{
-		GameObject go = NGUITools.AddChild(placeholder.gameObject, Resources.Load(LGApplication.getPathToPrefab("User/LGVFlag")) as GameObject);
-		UIWidget widget = go.GetComponent<UIWidget>();
-		widget.width = placeholder.width;
-		widget.height = placeholder.height;
-		return go.GetComponent<LGVFlag>();
+		return placed<LGVFlag>(placeholder, "User/LGVFlag");
 	}
 
 	public void setFlag(int country)

@@ -8,11 +8,7 @@ public class LGVImage : LGVObject
 {
 	public static LGVImage image(UIWidget placeholder)
 	{
-		GameObject go = NGUITools.AddChild(placeholder.gameObject, Resources.Load(LGApplication.getPathToPrefab("LGVImage")) as GameObject);
-		UIWidget widget = go.GetComponent<UIWidget>();
-		widget.width = placeholder.width;
-		widget.height = placeholder.height;
-		return go.GetComponent<LGVImage>();
+		return placed<LGVImage>(placeholder, "LGVImage");
 	}
 
 	public void setImage(Texture2D t)

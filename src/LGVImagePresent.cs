@@ -13,11 +13,7 @@ public class LGVImagePresent : LGVObject
 
 	public static LGVImagePresent imagePresent(UIWidget placeholder, string defaultSprite)
 	{
-		GameObject go = NGUITools.AddChild(placeholder.gameObject, Resources.Load(LGApplication.getPathToPrefab("LGVImagePresent")) as GameObject);
-		UIWidget widget = go.GetComponent<UIWidget>();
-		widget.width = placeholder.width;
-		widget.height = placeholder.height;
-		LGVImagePresent image = go.GetComponent<LGVImagePresent>();
+		LGVImagePresent image = placed<LGVImagePresent>(placeholder, "LGVImagePresent");
 		image.m_default = defaultSprite;
 		image.setImage(null);
 		return image;

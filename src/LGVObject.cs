@@ -17,6 +17,16 @@ public class LGVObject : MonoBehaviour
 	public Action<LGVObject> onRotateEnd;
 	public Action<LGVObject> onMoveEnd;
 
+	// The view T of a prefab added to the placeholder at its size (the avatar, flag, image... factories).
+	protected static T placed<T>(UIWidget placeholder, string prefab) where T : Component
+	{
+		GameObject go = NGUITools.AddChild(placeholder.gameObject, Resources.Load(LGApplication.getPathToPrefab(prefab)) as GameObject);
+		UIWidget widget = go.GetComponent<UIWidget>();
+		widget.width = placeholder.width;
+		widget.height = placeholder.height;
+		return go.GetComponent<T>();
+	}
+
 	void Start()
 	{
 		onStart();

@@ -8,11 +8,7 @@ public class LGVProject : LGVObject
 {
 	public static LGVProject project(UIWidget placeholder)
 	{
-		GameObject go = NGUITools.AddChild(placeholder.gameObject, Resources.Load(LGApplication.getPathToPrefab("User/LGVProject")) as GameObject);
-		UIWidget widget = go.GetComponent<UIWidget>();
-		widget.width = placeholder.width;
-		widget.height = placeholder.height;
-		return go.GetComponent<LGVProject>();
+		return placed<LGVProject>(placeholder, "User/LGVProject");
 	}
 
 	public void setProject(int project)

@@ -9,9 +9,7 @@ public class BankTests
 	// Quick play to the lobby, then the bank from the lobby's tile, its store shown.
 	private static string toBank(HostProcess app)
 	{
-		foreach (string command in new[] { "wait 4", "tap onQuickplayTouch", "wait 1", "tap onTouch Agree", "tap onAgreeChange", "tap onEnterTouch" })
-			app.send(command);
-		Assert.Contains("scene LGSLobby", app.showUntil("scene LGSLobby"));
+		app.logOn();
 		app.send("tap onBankTouch");
 		return app.showUntil("Buy coins");
 	}
@@ -39,9 +37,7 @@ public class BankTests
 	{
 		using ServerProcess server = new ServerProcess();
 		using HostProcess app = new HostProcess(server);
-		foreach (string command in new[] { "wait 4", "tap onQuickplayTouch", "wait 1", "tap onTouch Agree", "tap onAgreeChange", "tap onEnterTouch" })
-			app.send(command);
-		app.showUntil("scene LGSLobby");
+		app.logOn();
 		app.send("tap onBankTouch");
 		app.send("show");
 		Assert.True(app.expect("modal LGVModalWait"));

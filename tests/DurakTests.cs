@@ -10,14 +10,6 @@ public class DurakTests
 {
 	private static readonly HttpClient s_http = new HttpClient();
 
-	private static void logOn(HostProcess app)
-	{
-		app.showUntil("scene LGSEnter");
-		foreach (string command in new[] { "tap onQuickplayTouch", "wait 1", "tap onTouch Agree", "tap onAgreeChange", "tap onEnterTouch" })
-			app.send(command);
-		Assert.Contains("scene LGSLobby", app.showUntil("scene LGSLobby"));
-	}
-
 	// The lobby's tile, the room's list, then a new table with the convention's commands.
 	private static void create(HostProcess app, string tile, params string[] convention)
 	{
@@ -75,8 +67,8 @@ public class DurakTests
 
 	private static void podkidnoy(ServerProcess server, HostProcess a, HostProcess b)
 	{
-		logOn(a);
-		logOn(b);
+		a.logOn();
+		b.logOn();
 		create(a, "Podkidnoy", "tap onGameTypeTouch LGVDurakConvention", "wait 1", "tap onNextTouch LGVPicker", "tap onDoneTouch LGVPicker", "wait 1");
 		deal(server, 24, s_podkidnoy);
 		join(b, "Podkidnoy");
@@ -91,8 +83,8 @@ public class DurakTests
 		using ServerProcess server = new ServerProcess();
 		using HostProcess a = new HostProcess(server);
 		using HostProcess b = new HostProcess(server);
-		logOn(a);
-		logOn(b);
+		a.logOn();
+		b.logOn();
 		create(a, "Podkidnoy", "tap onGameTypeTouch LGVDurakConvention", "wait 1", "tap onNextTouch LGVPicker", "tap onDoneTouch LGVPicker",
 			"wait 1", "tap onBetTouch LGVDurakConvention", "wait 1", "tap onNextTouch LGVPicker", "tap onDoneTouch LGVPicker", "wait 1",
 			"tap onTouch Private", "tap onPrivateChange LGVDurakConvention", "type Password abc", "tap onPasswordEnd LGVDurakConvention");
@@ -131,9 +123,9 @@ public class DurakTests
 		using HostProcess a = new HostProcess(server);
 		using HostProcess b = new HostProcess(server);
 		using HostProcess c = new HostProcess(server);
-		logOn(a);
-		logOn(b);
-		logOn(c);
+		a.logOn();
+		b.logOn();
+		c.logOn();
 		create(a, "Podkidnoy", "tap onPlacesTouch LGVDurakConvention", "wait 1", "tap onNextTouch LGVPicker", "tap onDoneTouch LGVPicker", "wait 1",
 			"tap onGameTypeTouch LGVDurakConvention", "wait 1", "tap onNextTouch LGVPicker", "tap onDoneTouch LGVPicker", "wait 1");
 		deal(server, 24, "JS JC JD JH AS AC", "QS QC QD QH KD KH", "9S 9C 9D 9H KS KC", "AH", "TS TC TD TH AD");
@@ -188,8 +180,8 @@ public class DurakTests
 		using ServerProcess server = new ServerProcess();
 		using HostProcess a = new HostProcess(server);
 		using HostProcess b = new HostProcess(server);
-		logOn(a);
-		logOn(b);
+		a.logOn();
+		b.logOn();
 		create(a, "Perevodnoy");
 		deal(server, 36, "9S 6H 7H 8D TC JC", "TS 7D QS KS AS AH", "KH", "6C 8S");
 		join(b, "Perevodnoy");
@@ -235,7 +227,7 @@ public class DurakTests
 		using HostProcess b = new HostProcess(server);
 		using HostProcess c = new HostProcess(server);
 		podkidnoy(server, a, b);
-		logOn(c);
+		c.logOn();
 		c.send("tap onDurakPodkidnoyTouch");
 		c.showUntil("Places/Bet");
 		c.send("tap onTableWatch Table1");

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Threading;
+using Xunit;
 
 // The program as the engine's Host runs it, driven by a player's commands on its input.
 public sealed class HostProcess : IDisposable
@@ -57,6 +58,16 @@ public sealed class HostProcess : IDisposable
 			Thread.Sleep(50);
 		}
 		return false;
+	}
+
+	// Quick play from the log-on menu to the lobby, the rules agreed; the players who log on one after the other are
+	// "quick1", "quick2"...
+	public void logOn()
+	{
+		showUntil("scene LGSEnter");
+		foreach (string command in new[] { "tap onQuickplayTouch", "wait 1", "tap onTouch Agree", "tap onAgreeChange", "tap onEnterTouch" })
+			send(command);
+		Assert.Contains("scene LGSLobby", showUntil("scene LGSLobby"));
 	}
 
 	// Shows the screen until it holds the text (e.g. "scene LGSLobby"); returns the last screen shown.

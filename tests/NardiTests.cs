@@ -10,10 +10,7 @@ public class NardiTests
 	private static HostProcess player(ServerProcess server)
 	{
 		HostProcess app = new HostProcess(server);
-		app.showUntil("scene LGSEnter");
-		foreach (string command in new[] { "tap onQuickplayTouch", "wait 1", "tap onTouch Agree", "tap onAgreeChange", "tap onEnterTouch" })
-			app.send(command);
-		Assert.Contains("scene LGSLobby", app.showUntil("scene LGSLobby"));
+		app.logOn();
 		app.send("tap onNardidTouch");
 		app.showUntil("scene LGSQuick");
 		app.send("wait 1");

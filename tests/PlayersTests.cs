@@ -5,20 +5,11 @@ using Xunit;
 // Other players: their info and photos, presents, contacts and messages, the lobby chat, finding a user, notifications.
 public class PlayersTests
 {
-	// Quick play to the lobby; the players log on one after the other, so the first is user 1 ("quick1").
-	private static void logOn(HostProcess app)
-	{
-		app.showUntil("scene LGSEnter");
-		foreach (string command in new[] { "tap onQuickplayTouch", "wait 1", "tap onTouch Agree", "tap onAgreeChange", "tap onEnterTouch" })
-			app.send(command);
-		Assert.Contains("scene LGSLobby", app.showUntil("scene LGSLobby"));
-	}
-
 	private static (HostProcess, HostProcess) twoPlayers(ServerProcess server)
 	{
 		HostProcess first = new HostProcess(server), second = new HostProcess(server);
-		logOn(first);
-		logOn(second);
+		first.logOn();
+		second.logOn();
 		return (first, second);
 	}
 
@@ -127,7 +118,7 @@ public class PlayersTests
 	{
 		using ServerProcess server = new ServerProcess();
 		using HostProcess a = new HostProcess(server);
-		logOn(a);
+		a.logOn();
 		openInfo(a, 1);
 		a.send("tap onPresentTouch LGVUserInfo");
 		a.showUntil("gift.3/Name: Yacht");
@@ -206,7 +197,7 @@ public class PlayersTests
 	{
 		using ServerProcess server = new ServerProcess();
 		using HostProcess a = new HostProcess(server);
-		logOn(a);
+		a.logOn();
 		serverGet(server, "/server/award?user=1&award=5");
 		Assert.Contains("AwardNotify/UILabel: new", a.showUntil("AwardNotify"));
 		Assert.Contains("/user/info/award_info", server.log());
@@ -242,7 +233,7 @@ public class PlayersTests
 	{
 		using ServerProcess server = new ServerProcess();
 		using HostProcess a = new HostProcess(server);
-		logOn(a);
+		a.logOn();
 		a.send("tap onUserFindTouch");
 		a.showUntil("scene LGSUserFind");
 		a.send("type Query QUICK1");
@@ -259,7 +250,7 @@ public class PlayersTests
 	{
 		using ServerProcess server = new ServerProcess();
 		using HostProcess a = new HostProcess(server);
-		logOn(a);
+		a.logOn();
 		a.send("tap onUserFindTouch");
 		a.showUntil("scene LGSUserFind");
 		a.send("tap onFindTouch");

@@ -52,14 +52,6 @@ public class TableListTests
 		}
 	}
 
-	private static void logOn(HostProcess app)
-	{
-		app.showUntil("scene LGSEnter");
-		foreach (string command in new[] { "tap onQuickplayTouch", "wait 1", "tap onTouch Agree", "tap onAgreeChange", "tap onEnterTouch" })
-			app.send(command);
-		Assert.Contains("scene LGSLobby", app.showUntil("scene LGSLobby"));
-	}
-
 	// The lobby's long backgammon tile, then the room's tables as another player creates, changes and joins one.
 	[Fact]
 	public void longBackgammonListsTheRoomsTablesLive()
@@ -68,7 +60,7 @@ public class TableListTests
 		Player bob = new Player(server, "bob");
 		bob.create("nardid");
 		using HostProcess app = new HostProcess(server);
-		logOn(app);
+		app.logOn();
 		app.send("tap onNardidTouch");
 		Assert.Contains("Places/Time: 1:00", app.showUntil("Places/Bet: 25"));
 
@@ -89,7 +81,7 @@ public class TableListTests
 		using ServerProcess server = new ServerProcess();
 		new Player(server, "bob").create("durak2_teams");
 		using HostProcess app = new HostProcess(server);
-		logOn(app);
+		app.logOn();
 		foreach (string game in new[] { "Podkidnoy", "Dozavala", "Perevodnoy", "TeamsP", "Teams" })
 		{
 			app.send("tap onDurak" + game + "Touch");
@@ -112,7 +104,7 @@ public class TableListTests
 		string data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "lgdata-" + Guid.NewGuid().ToString("N"));
 		using (HostProcess first = new HostProcess(server, data: data))
 		{
-			logOn(first);
+			first.logOn();
 			first.send("tap onNardidTouch");
 			first.showUntil("scene LGSQuick");
 		}
@@ -139,7 +131,7 @@ public class TableListTests
 	{
 		using ServerProcess server = new ServerProcess();
 		using HostProcess app = new HostProcess(server);
-		logOn(app);
+		app.logOn();
 		app.send("tap onNardidTouch");
 		app.showUntil("scene LGSQuick");
 		app.send("wait 1");
@@ -155,7 +147,7 @@ public class TableListTests
 		Player bob = new Player(server, "bob");
 		int id = bob.create("nardid");
 		using HostProcess app = new HostProcess(server);
-		logOn(app);
+		app.logOn();
 		app.send("tap onNardidTouch");
 		app.showUntil("Places/Bet: 25");
 		app.send("wait 1");
@@ -188,7 +180,7 @@ public class TableListTests
 		using ServerProcess server = new ServerProcess();
 		new Player(server, "bob").create("nardid");
 		using HostProcess app = new HostProcess(server);
-		logOn(app);
+		app.logOn();
 		app.send("tap onNardidTouch");
 		app.showUntil("Places/Bet: 25");
 		app.send("tap onButtonTouch LGVUserInTableTL/LGVAvatar");
@@ -204,7 +196,7 @@ public class TableListTests
 		int id = bob.create("nardid");
 		bob.convention("nardid", id, "bet=\"2500\" observe=\"1\" key=\"abc\"");
 		using HostProcess app = new HostProcess(server);
-		logOn(app);
+		app.logOn();
 		app.send("tap onNardidTouch");
 		app.showUntil("Places/Bet: 25");
 		app.send("tap onTablePlayPass Table" + id);
@@ -226,7 +218,7 @@ public class TableListTests
 		Player bob = new Player(server, "bob");
 		int id = bob.create("nardid");
 		using HostProcess app = new HostProcess(server);
-		logOn(app);
+		app.logOn();
 		app.send("tap onNardidTouch");
 		app.showUntil("Places/Bet: 25");
 		bob.leave("nardid", id);
@@ -242,7 +234,7 @@ public class TableListTests
 		int id = bob.create("nardid");
 		bob.convention("nardid", id, "bet=\"200000\" observe=\"1\"");
 		using HostProcess app = new HostProcess(server);
-		logOn(app);
+		app.logOn();
 		app.send("tap onNardidTouch");
 		app.showUntil("Places/Bet: 2 000");
 		app.send("tap onButtonTouch LGVUserInTableBR/LGVAvatar");

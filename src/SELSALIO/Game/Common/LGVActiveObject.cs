@@ -21,6 +21,16 @@ namespace SELSALIO.Game.Common
         {
         }
 
+        // The view T of a prefab added to the game view as an active subview (the cell, checker and card factories).
+        protected static T subview<T>(string prefab, LGVGame owner) where T : LGVActiveObject
+        {
+            GameObject o = owner.addSubview(Resources.Load(LGApplication.getPathToPrefab(prefab)));
+            T view = o.GetComponent<T>();
+            view.m_owner = owner;
+            view.m_active = true;
+            return view;
+        }
+
         public override void touchesBegan(Vector2 touch)
         {
             if (!m_active)

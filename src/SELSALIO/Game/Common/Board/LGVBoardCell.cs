@@ -15,10 +15,7 @@ namespace SELSALIO.Game.Common.Board
 
         public static LGVBoardCell cell(string prefab, LGVGame owner)
         {
-            GameObject o = owner.addSubview(Resources.Load(LGApplication.getPathToPrefab(prefab)));
-            LGVBoardCell cell = o.GetComponent<LGVBoardCell>();
-            cell.m_owner = owner;
-            cell.m_active = true;
+            LGVBoardCell cell = subview<LGVBoardCell>(prefab, owner);
             cell.onCreate();
             return cell;
         }

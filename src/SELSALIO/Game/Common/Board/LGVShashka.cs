@@ -13,10 +13,7 @@ namespace SELSALIO.Game.Common.Board
 
         public static LGVShashka shashka(string prefab, LGVGame owner)
         {
-            GameObject o = owner.addSubview(Resources.Load(LGApplication.getPathToPrefab(prefab)));
-            LGVShashka shashka = o.GetComponent<LGVShashka>();
-            shashka.m_owner = owner;
-            shashka.m_active = true;
+            LGVShashka shashka = subview<LGVShashka>(prefab, owner);
             shashka.onCreate();
             return shashka;
         }

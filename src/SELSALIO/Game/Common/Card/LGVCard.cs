@@ -20,10 +20,7 @@ namespace SELSALIO.Game.Common.Card
 
         public static LGVCard card(string prefab, LGVGame owner)
         {
-            GameObject o = owner.addSubview(Resources.Load(LGApplication.getPathToPrefab(prefab)));
-            LGVCard card = o.GetComponent<LGVCard>();
-            card.m_owner = owner;
-            card.m_active = true;
+            LGVCard card = subview<LGVCard>(prefab, owner);
             card.name = "Target";
             return card;
         }
