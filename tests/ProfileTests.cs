@@ -108,10 +108,10 @@ public class ProfileTests
 	}
 
 	[Fact]
-	public void savesTheProfileAndTheNextLogOnShowsIt()
+	public void savesTheProfileAndTheNextStartLogsOnAsIt()
 	{
 		using ServerProcess server = new ServerProcess();
-		using HostProcess app = new HostProcess(server);
+		HostProcess app = new HostProcess(server);
 		profile(app);
 		app.send("type Login ab");
 		app.send("tap onSaveTouch LGVProfile");
@@ -125,9 +125,13 @@ public class ProfileTests
 			"tap onLanguageTouch LGVProfile", "tap onNextTouch LGVPicker", "tap onDoneTouch LGVPicker", "tap onSaveTouch LGVProfile" })
 			app.send(command);
 		Assert.True(serverSaw(server, "profile/common/save id=[0-9]+ user=1 -> ok"));
-		app.send("tap onLogoutTouch LGVProfile");
-		at(app, "scene LGSEnter");
-		string screen = profile(app);
+		app.Dispose();
+		using HostProcess again = new HostProcess(server, data: app.m_data);
+		Assert.Contains("Nick/UILabel: Bobby", at(again, "scene LGSLogonLast"));
+		again.send("tap onEnterTouch");
+		at(again, "scene LGSLobby");
+		again.send("tap onProfileTouch Toolbar");
+		string screen = at(again, "LGVAvatar/Image: picture");
 		foreach (string shown in new[] { "Nick: Bobby", "Login: bobby", "Birthday: 1990-05-01", "Gender: female", "Country: Belarus", "Language: Russian" })
 			Assert.Contains(shown, screen);
 		Assert.Contains("key=", proxy(server, "<pack><cmd_ctr id=\"1\" path=\"/session/user/logon\"><user login=\"bobby\" password=\"pw123\"/></cmd_ctr></pack>"));

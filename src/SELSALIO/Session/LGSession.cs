@@ -2850,18 +2850,7 @@ namespace SELSALIO.Session
             {
                 logMsg( "open session ok" );
 
-                // The account is kept for LGSEnter and LGSLogonLast at the next start.
-                if ( LGApplication.app().remember() )
-                {
-                    SELSALIO.Models.LGMUser me = LGApplication.app().storage().me();
-                    string[] saved = { "login", me.m_login, "password", me.m_password, "nick", me.m_nick, "last", LGCommon.nowDateTime().ToString( "dd.MM.yyyy HH:mm" ) };
-                    for ( int i = 0; i < saved.Length; i += 2 )
-                    {
-                        SELSALIO.Common.File.LGFileString f = new SELSALIO.Common.File.LGFileString();
-                        f.contentStringSet( saved[i + 1] );
-                        f.save( "userData/" + saved[i] );
-                    }
-                }
+                accountKeep( "last", LGCommon.nowDateTime().ToString( "dd.MM.yyyy HH:mm" ) );
 
                 LGApplication.app().manager().eventSend( this, eventOpen,    this, LGSession.errorNone );
                 LGApplication.app().manager().eventSend( this, eventBalance, this, LGSession.errorNone );
@@ -2869,6 +2858,21 @@ namespace SELSALIO.Session
                 //---------------
                 LGApplication.app().navigator().location( m_locationServer );
                 LGApplication.app().tracker().gaTrackEvent("enter",string.Empty,0);
+            }
+        }
+
+        // The account is kept for LGSEnter and LGSLogonLast at the next start, with more named values.
+        private void accountKeep( params string[] more )
+        {
+            if ( ! LGApplication.app().remember() ) return;
+            SELSALIO.Models.LGMUser me = LGApplication.app().storage().me();
+            List<string> saved = new List<string> { "login", me.m_login, "password", me.m_password, "nick", me.m_nick };
+            saved.AddRange( more );
+            for ( int i = 0; i < saved.Count; i += 2 )
+            {
+                SELSALIO.Common.File.LGFileString f = new SELSALIO.Common.File.LGFileString();
+                f.contentStringSet( saved[i + 1] );
+                f.save( "userData/" + saved[i] );
             }
         }
 
@@ -2929,6 +2933,7 @@ namespace SELSALIO.Session
                   u.m_country  = r.cmd().attrInt(  "user.country" );
                   u.m_avatar   = r.cmd().attrInt(  "user.avatar"  );
                   u.m_color    = r.cmd().attrStr(  "user.color"  );
+                  accountKeep();
             }
 
             // eventProfileSave is always broadcast, carrying the request error.
