@@ -64,6 +64,9 @@ public class LGSPhoto : LGNavigatorScene
             {
                 onCenterPhoto(0);
             }
+            // The new photo's id is the server's: the album is read again, as on entering.
+            eventSign(m_user.eventPhotoList, onPhotoList);
+            LGApplication.app().storage().userPhotoList(m_user.m_id);
         }
     }
 
@@ -164,7 +167,7 @@ public class LGSPhoto : LGNavigatorScene
     {
         LGApplication.app().modalmanager().modalWaitHide(true);
         LGMUserPhoto aPhoto;
-        if (e.isError())
+        if (e.isError() || ((SELSALIO.Common.Http.LGHttpData)e.m_data).responseData().isError())
         {
             return;
         }

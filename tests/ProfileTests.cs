@@ -208,7 +208,7 @@ public class ProfileTests
 	}
 
 	[Fact]
-	public void addsPhotosFromTheCameraAndTheGalleryAndDeletesOne()
+	public void addsPhotosFromTheCameraAndTheGalleryAndDeletesThemUnlessTheServerRefuses()
 	{
 		using ServerProcess server = new ServerProcess();
 		using HostProcess app = new HostProcess(server);
@@ -223,6 +223,15 @@ public class ProfileTests
 		option(app, 2);
 		at(app, "Photo 1/3");
 		Assert.Contains("<photo id=\"4\" /><photo id=\"3\" /><photo id=\"1\" />", photoList(server, user));
+		app.send("wait 1");
+		option(app, 3);
+		at(app, "Photo 1/2");
+		Assert.Contains("<photos><photo id=\"3\" /><photo id=\"1\" /></photos>", photoList(server, user));
+		post(server, "/tools/adduserpic.php?DelUserpic&key=" + attr(user, "key") + "&images=3", []);
+		option(app, 3);
+		Assert.True(serverSaw(server, "DelUserpic -> 200 <error code=\"7\" />"));
+		app.send("wait 1");
+		Assert.Contains("Photo 1/2", at(app, "scene LGSPhoto"));
 		option(app, 4);
 		at(app, "scene LGSNotAvailable");
 		app.send("tap onBackTouch Navbar");
