@@ -93,7 +93,7 @@ public class LGVProfile : LGVObject
 		return on ? localizable("profile.on", "on") : localizable("profile.off", "off");
 	}
 
-	string label(Dictionary<string, string> items, int key)
+	public static string label(Dictionary<string, string> items, int key)
 	{
 		string s;
 		return items.TryGetValue(key.ToString(), out s) ? s : string.Empty;
@@ -104,9 +104,11 @@ public class LGVProfile : LGVObject
 		return new Dictionary<string, string> { { "1", localizable("profile.male", "male") }, { "2", localizable("profile.female", "female") }, { "3", localizable("profile.unknown", "not stated") } };
 	}
 
-	Dictionary<string, string> countries()
+	// The countries by their numbers, also for another user's card (LGVUserInfo).
+	public static Dictionary<string, string> countries()
 	{
-		return new Dictionary<string, string> { { "1", localizable("country.1", "Russia") }, { "2", localizable("country.2", "Ukraine") }, { "3", localizable("country.3", "Belarus") }, { "4", localizable("country.4", "Kazakhstan") }, { "5", localizable("country.5", "Azerbaijan") } };
+		LGLocalizator l = LGApplication.app().localizator();
+		return new Dictionary<string, string> { { "1", l.text("country.1", "Russia") }, { "2", l.text("country.2", "Ukraine") }, { "3", l.text("country.3", "Belarus") }, { "4", l.text("country.4", "Kazakhstan") }, { "5", l.text("country.5", "Azerbaijan") } };
 	}
 
 	Dictionary<string, string> languages()

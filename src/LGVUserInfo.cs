@@ -4,8 +4,8 @@ using SELSALIO.Common.Events;
 using SELSALIO.Models;
 
 /// <summary>
-/// Another user's card in LGSUserInfo: avatar, nick, country, status, rating, relation, photo and
-/// present counts, and the ways on: a present, the photos, the contacts with a message.
+/// Another user's card in LGSUserInfo: avatar, nick, country, status, rating, relation, photo
+/// count, and the ways on: a present, the photos, the contacts with a message.
 /// </summary>
 public class LGVUserInfo : LGVObject
 {
@@ -54,12 +54,13 @@ public class LGVUserInfo : LGVObject
 	protected void show()
 	{
 		find<UILabel>("Nick").text = m_user.m_nick;
-		find<UILabel>("Country").text = localizable("country." + m_user.m_country, m_user.m_country.ToString());
+		find<UILabel>("Country").text = LGVProfile.label(LGVProfile.countries(), m_user.m_country);
 		find<UILabel>("Status").text = localizable("status." + m_user.m_status, m_user.m_status > 0 && m_user.m_status < statusNames.Length ? statusNames[m_user.m_status] : m_user.m_status.ToString());
 		find<UILabel>("Rating").text = m_user.m_rating.ToString();
 		find<UILabel>("Relation").text = relationText(m_user);
 		find<UILabel>("Photos").text = m_user.m_photoCount.ToString();
-		find<UILabel>("Presents").text = m_user.m_giftList.Count.ToString();
+		// Nothing loads another user's presents: their count is not shown.
+		find<UILabel>("Presents").gameObject.SetActive(false);
 	}
 
 	public static string relationText(LGMUser u)

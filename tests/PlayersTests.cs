@@ -38,7 +38,12 @@ public class PlayersTests
 		(HostProcess b, HostProcess a) = twoPlayers(server);
 		using (b) using (a)
 		{
-			openInfo(a, 1);
+			b.send("tap onProfileTouch Toolbar");
+			b.showUntil("LGVAvatar/Image: picture");
+			foreach (string command in new[] { "wait 0.5", "tap onCountryTouch LGVProfile", "tap onNextTouch LGVPicker", "tap onNextTouch LGVPicker", "tap onDoneTouch LGVPicker", "tap onSaveTouch LGVProfile" })
+				b.send(command);
+			Assert.Contains("LGVProfile/Country: Belarus", b.showUntil("Country: Belarus"));
+			Assert.Contains("LGVUserInfo/Country: Belarus", openInfo(a, 1));
 			a.send("tap onMessageTouch LGVUserInfo");
 			a.showUntil("scene LGSContacts");
 			a.send("tap onFriendTouch LGVContact");
@@ -56,7 +61,6 @@ public class PlayersTests
 			string screen = a.showUntil("LGVUserInfo/Relation: Friend");
 			Assert.Contains("scene LGSUserInfo", screen);
 			Assert.Contains("LGVUserInfo/Nick: quick1", screen);
-			Assert.Contains("LGVUserInfo/Country: 0", screen);
 			Assert.Contains("LGVUserInfo/Status: 0", screen);
 			Assert.Contains("LGVUserInfo/Rating: 0", screen);
 			Assert.Contains("LGVUserInfo/Relation: Friend", screen);
@@ -104,7 +108,7 @@ public class PlayersTests
 			a.send("tap onBuyTouch");
 			string screen = a.showUntil("Bank/UILabel: 800");
 			Assert.Contains("scene LGSUserInfo", screen);
-			Assert.Contains("LGVUserInfo/Presents: 1", screen);
+			Assert.DoesNotContain("Presents", screen);
 			Assert.Contains("Bank/UILabel: 800", screen);
 
 			Assert.Contains("GiftNotify/UILabel: new", b.showUntil("GiftNotify"));
@@ -131,7 +135,6 @@ public class PlayersTests
 		a.send("back");
 		string screen = a.showUntil("scene LGSUserInfo");
 		Assert.Contains("Bank/UILabel: 1 000", screen);
-		Assert.Contains("LGVUserInfo/Presents: 0", screen);
 	}
 
 	[Fact]
@@ -141,7 +144,12 @@ public class PlayersTests
 		(HostProcess b, HostProcess a) = twoPlayers(server);
 		using (b) using (a)
 		{
-			openInfo(a, 1);
+			b.send("tap onProfileTouch Toolbar");
+			b.showUntil("LGVAvatar/Image: picture");
+			foreach (string command in new[] { "wait 0.5", "tap onCountryTouch LGVProfile", "tap onNextTouch LGVPicker", "tap onNextTouch LGVPicker", "tap onDoneTouch LGVPicker", "tap onSaveTouch LGVProfile" })
+				b.send(command);
+			Assert.Contains("LGVProfile/Country: Belarus", b.showUntil("Country: Belarus"));
+			Assert.Contains("LGVUserInfo/Country: Belarus", openInfo(a, 1));
 			a.send("tap onMessageTouch LGVUserInfo");
 			a.showUntil("scene LGSContacts");
 			foreach (string relation in new[] { "Friend", "Enemy", "Neutral" })
