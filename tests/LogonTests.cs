@@ -160,17 +160,20 @@ public class LogonTests
 	}
 
 	[Fact]
-	public void logsOnByTheGameServiceFromItsScreenAndFromTheSocialScreen()
+	public void logsOnByTheGameServiceFromItsScreenAndFromTheSocialScreenOnEveryDevice()
 	{
 		using ServerProcess server = new ServerProcess();
-		string data;
-		using (HostProcess app = new HostProcess(server, player: "player-7"))
-		{
-			at(app, "GooglePlayCenter/label");
-			agreeAndEnter(app, "onGooglePlayCenterTouch", "LGSLogonGooglePlay", "onEnterTouch Enter");
-			Assert.Contains("scene LGSLobby", at(app, "scene LGSLobby"));
-			data = app.m_data;
-		}
+		string data = null;
+		// The same player on a second device is the same user; another player is another.
+		foreach ((string player, int user) in new[] { ("player-7", 1), ("player-7", 1), ("player-8", 2) })
+			using (HostProcess app = new HostProcess(server, player: player))
+			{
+				at(app, "GooglePlayCenter/label");
+				agreeAndEnter(app, "onGooglePlayCenterTouch", "LGSLogonGooglePlay", "onEnterTouch Enter");
+				Assert.Contains("scene LGSLobby", at(app, "scene LGSLobby"));
+				Assert.Contains("session: user = " + user, app.output());
+				data ??= app.m_data;
+			}
 		using HostProcess again = new HostProcess(server, player: "player-7", data: data);
 		at(again, "scene LGSLogonLast");
 		again.send("tap onLeaveTouch Leave");

@@ -118,13 +118,25 @@ static class Dispatcher
         Account a;
         if (u.Attribute("guest") != null) a = Account.Create("guest", null);
         else if (quick != null && gcid != null)
-            a = Account.Find(x => x.Kind == "gc" && x.Quick == quick && x.Gcid == gcid) ?? Account.Create("gc", null);
+        {
+            gcid = PlayerId(gcid, quick);
+            a = Account.Find(x => x.Kind == "gc" && x.Gcid == gcid) ?? Account.Create("gc", null);
+        }
         else if (quick != null) a = Account.Find(x => x.Kind == "quick" && x.Quick == quick) ?? Account.Create("quick", null);
         else if (secret != null) a = Account.Find(x => x.Secret == secret);
         else a = Account.Find(x => x.Login != null && x.Login == login && x.Password == password);
         if (a == null) return Error(ErrLogon);
         if (quick != null) { a.Quick = quick; a.Gcid = gcid; }
         return Open(a, cmd);
+    }
+
+    // The game service's player id in a gcid as the client sends it: the id's UTF-8 bytes XOR the device's quick key,
+    // in hex, with dashes (LGCommon.xorEncode2); so one player finds one account from every device.
+    static string PlayerId(string gcid, string quick)
+    {
+        byte[] id = Convert.FromHexString(gcid.Replace("-", "")), key = System.Text.Encoding.UTF8.GetBytes(quick);
+        for (int i = 0; i < id.Length; i++) id[i] ^= key[i % key.Length];
+        return System.Text.Encoding.UTF8.GetString(id);
     }
 
     // Wake and logout name the session by its sid, hsh, key and user id.
