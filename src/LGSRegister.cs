@@ -20,6 +20,10 @@ public class LGSRegister : LGNavigatorScene
 			string	password	= find<UIInput>("password").value;
 			string	nick	= find<UIInput>("nick").value;
 			LGApplication.log("LGSRegister","onRegisterTouch");
+			// LGSLogon's rule: a login that it would not send is not registered, so the account can log on again.
+			if ((login.Length <= 3) || (password.Length == 0)) {
+				return;
+			}
 			LGApplication.app().m_login	= login;
 			LGApplication.app().m_password	= password;
 			eventSign(LGSession.eventOpen,onSessionOpen);

@@ -1,4 +1,5 @@
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
@@ -105,9 +106,14 @@ public class LogonTests
 		at(app, "scene LGSEnter");
 		app.send("tap onRegisterTouch");
 		Assert.Contains("nick/label: nick", at(app, "scene LGSRegister"));
-		app.send("type login carol");
+		app.send("type login car");
 		app.send("type password pw");
 		app.send("type nick Carol");
+		app.send("tap onRegisterTouch Register");
+		app.send("wait 1");
+		Assert.Contains("scene LGSRegister", at(app, "scene LGSRegister"));
+		Assert.Single(Regex.Matches(server.log(), "/session/user/register"));
+		app.send("type login carol");
 		app.send("tap onRegisterTouch Register");
 		Assert.Contains("scene LGSError", at(app, "scene LGSError"));
 		Assert.Contains("/session/user/register id=1 user= -> error 5", server.log());
@@ -117,21 +123,30 @@ public class LogonTests
 		app.send("tap onRegisterTouch Register");
 		Assert.Contains("scene LGSLobby", at(app, "scene LGSLobby"));
 		Assert.Contains("session: user = 2", app.output());
+		using HostProcess again = new HostProcess(server);
+		at(again, "scene LGSEnter");
+		logon(again, "carol2", "pw");
+		at(again, "scene LGSLobby");
+		Assert.Contains("session: user = 2", again.output());
 	}
 
 	[Fact]
-	public void remindsAPasswordAndTellsItWasSent()
+	public void remindsAPasswordOfAKnownAccountOnly()
 	{
 		using ServerProcess server = new ServerProcess();
+		register(server, "bob@mail.example", "secret", "Bob");
 		using HostProcess app = new HostProcess(server);
 		at(app, "scene LGSEnter");
 		app.send("tap onLoginTouch");
 		at(app, "scene LGSLogon");
 		app.send("tap onRemindTouch");
 		at(app, "scene LGSRemind");
+		app.send("type email nobody@nowhere.example");
+		app.send("tap onRemindTouch Remind");
+		Assert.Contains("result: The reminder is not sent", at(app, "result:"));
 		app.send("type email bob@mail.example");
 		app.send("tap onRemindTouch Remind");
-		Assert.Contains("result: The reminder is sent", at(app, "result:"));
+		Assert.Contains("result: The reminder is sent", at(app, "result: The reminder is sent"));
 		Assert.Contains("remind: password asked for bob@mail.example", server.log());
 	}
 

@@ -69,6 +69,8 @@ static class Program
             {
                 if (Web.Paths.TryGetValue(path, out var h)) reply = h(c.Request, Xml.Parse(body));
                 else { status = 404; reply = Xml.Error(Xml.ErrUnknownPath); }
+                // The client reads a refused reminder by its HTTP status alone (LGSession.onRemindQuery).
+                if (path == "/tools/passremind.php" && reply.Name == "error") status = 404;
             }
         }
         catch (Exception e) { status = 500; reply = Xml.Error(Xml.ErrBadRequest); Log("error " + e); }

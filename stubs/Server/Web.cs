@@ -41,11 +41,13 @@ static class Web
         return list.Count > 0 ? Ok() : Error(ErrSession);
     }
 
-    // No mail goes out: the stand-in only logs the address.
+    // No mail goes out: the stand-in only logs the address, an account's login (which may be an e-mail); an unknown
+    // one is refused (an HTTP error, Program.Serve).
     static XElement Remind(HttpListenerRequest req, XElement body)
     {
-        Program.Log("remind: password asked for " + Uri.UnescapeDataString((string)body?.Attribute("email") ?? ""));
-        return Ok();
+        string email = Uri.UnescapeDataString((string)body?.Attribute("email") ?? "");
+        Program.Log("remind: password asked for " + email);
+        return Account.Find(x => x.Login == email) == null ? Error(ErrNotFound) : Ok();
     }
 
     // One account and one secret per (social, socid); the secret is the key of the social logon.
