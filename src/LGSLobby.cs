@@ -15,6 +15,7 @@ public class LGSLobby : LGNavigatorScene {
     private static int g_index = 1;
 
     private LGVList m_list = null;
+    private bool m_left;
 
     public void prevwindow()  {
         if (m_navigator.noAnimPlaying) LGApplication.app().navigator().sceneBack();
@@ -480,8 +481,8 @@ public class LGSLobby : LGNavigatorScene {
     protected override void afterEnter() {
         eventSign("/lobby/lobby_update", onGameListUpdate);
         eventSign(LGApplication.app().contact().eventName(), onContactEvent);
-        // Counters pushed while another scene was on top were missed: ask again.
-        gameList();
+        // Counters pushed while another scene was on top were missed: ask again on a return (onCreate asks first).
+        if (m_left) gameList();
         onContactEvent(null);
     }
 
@@ -489,6 +490,7 @@ public class LGSLobby : LGNavigatorScene {
         LGApplication.log("<color=green>Leave " + GetType().ToString() + "</color>");
         eventUnsignAll();
         m_needEnter = true;
+        m_left = true;
     }
 
     protected override void onDestroy() {

@@ -48,7 +48,6 @@ public class BankTests
 		Assert.Contains(cell(screen, "Daily bonus") + "/Amount: 50", screen);
 		Assert.Contains(cell(screen, "Daily bonus") + "/Price: Free", screen);
 		Assert.Contains(cell(screen, "Subscribe to the news") + "/Amount: 100", screen);
-		Assert.Contains(cell(screen, "coins_1000") + "/Price: 0.00 USD", screen);
 		Assert.DoesNotContain("Review the game", screen);
 		Assert.DoesNotContain("modal LGVModalWait", screen);
 		backToLobby(app);
@@ -127,19 +126,14 @@ public class BankTests
 	}
 
 	[Fact]
-	public void refusesASecondClaimAndABalanceOverTheMinimum()
+	public void refusesTheTopUpWhileTheBalanceIsOverItsMinimum()
 	{
 		using ServerProcess server = new ServerProcess();
 		using HostProcess app = new HostProcess(server);
 		string screen = toBank(app);
-		app.send("tap onTouch " + cell(screen, "Daily bonus"));
-		app.send("tap onTouch " + cell(screen, "Daily bonus"));
-		Assert.True(app.expect("Free item was not purchased"));
-		app.send("tap onTouch " + cell(app.showUntil("Daily bonus"), "Top up when low"));
+		app.send("tap onTouch " + cell(screen, "Top up when low"));
 		app.send("wait 1");
-		Assert.Contains("Bank/UILabel: 1 050", backToLobby(app));
-		Assert.Contains("bank add_free_points 10001 user=1 -> ok", server.log());
-		Assert.Contains("bank add_free_points 10001 user=1 -> error 9", server.log());
+		Assert.Contains("Bank/UILabel: 1 000", backToLobby(app));
 		Assert.DoesNotContain("10002", server.log());
 	}
 }

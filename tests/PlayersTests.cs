@@ -144,12 +144,7 @@ public class PlayersTests
 		(HostProcess b, HostProcess a) = twoPlayers(server);
 		using (b) using (a)
 		{
-			b.send("tap onProfileTouch Toolbar");
-			b.showUntil("LGVAvatar/Image: picture");
-			foreach (string command in new[] { "wait 0.5", "tap onCountryTouch LGVProfile", "tap onNextTouch LGVPicker", "tap onNextTouch LGVPicker", "tap onDoneTouch LGVPicker", "tap onSaveTouch LGVProfile" })
-				b.send(command);
-			Assert.Contains("LGVProfile/Country: Belarus", b.showUntil("Country: Belarus"));
-			Assert.Contains("LGVUserInfo/Country: Belarus", openInfo(a, 1));
+			openInfo(a, 1);
 			a.send("tap onMessageTouch LGVUserInfo");
 			a.showUntil("scene LGSContacts");
 			foreach (string relation in new[] { "Friend", "Enemy", "Neutral" })

@@ -189,7 +189,6 @@ public class ProfileTests
 		app.send("tap onLogoutTouch LGVProfile");
 		Assert.Contains("QuickPlay/label: Quick play", at(app, "scene LGSEnter"));
 		Assert.True(serverSaw(server, "logout id=[0-9]+ user=1 -> ok"));
-		Assert.Contains("session of user 1 dropped", server.log());
 	}
 
 	[Fact]

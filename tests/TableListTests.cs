@@ -66,9 +66,9 @@ public class TableListTests
 
 		Player eve = new Player(server, "eve");
 		int second = eve.create("nardid");
-		string screen = app.showUntil("Places/Bet: 25\n  Places/Time: 1:00\n  Places/Bet: 25");
+		Assert.Contains("Nick: quick1\n  Places/Bet: 25\n  Places/Time: 1:00\n  LGVUserInTableTL/Nick: quick3", app.showUntil("Nick: quick3"));
 		eve.convention("nardid", second, "bet=\"5000\" turntime=\"30\" roundtime=\"0\" observe=\"1\" mars=\"1\"");
-		screen = app.showUntil("Places/Bet: 50");
+		string screen = app.showUntil("Places/Bet: 50");
 		Assert.Contains("Places/Time: 0:30", screen);
 		Assert.Contains("Places/InfoMiddle: Mars", screen);
 		Assert.Contains("/lobby/room_enter", server.log());
@@ -116,7 +116,7 @@ public class TableListTests
 			app.send(command);
 		Assert.Contains("LGVRoomTableCell0/UserCount: 25", app.showUntil("LGVRoomTableCell0/GameName: 1/2"));
 		new Player(server, "eve").join("nardid", id, true);
-		app.showUntil("LGVRoomTableCell0/GameName: 1/2(1)");
+		Assert.Contains("LGVRoomTableCell0/GameName: 1/2(1)", app.showUntil("LGVRoomTableCell0/GameName: 1/2(1)"));
 		bob.leave("nardid", id);
 		app.send("wait 1");
 		Assert.DoesNotContain("LGVRoomTableCell0", app.showUntil("scene LGSRoom"));

@@ -51,7 +51,7 @@ namespace BestHTTP
 				try
 				{
 					using (HttpResponseMessage reply = s_client.Send(message))
-						response = new HTTPResponse(reply.Content.ReadAsByteArrayAsync().Result);
+						response = new HTTPResponse((int)reply.StatusCode, reply.Content.ReadAsByteArrayAsync().Result);
 				}
 				catch (Exception)
 				{

@@ -1,4 +1,4 @@
-// Stand-in for BestHTTP's HTTPResponse: the body of a finished request.
+// Stand-in for BestHTTP's HTTPResponse: the status and the body of a finished request.
 using System.Text;
 using UnityEngine;
 
@@ -6,10 +6,13 @@ namespace BestHTTP
 {
 	public class HTTPResponse
 	{
-		public HTTPResponse(byte[] data)
+		public HTTPResponse(int statusCode, byte[] data)
 		{
+			StatusCode = statusCode;
 			Data = data;
 		}
+
+		public int StatusCode { get; }
 
 		public byte[] Data { get; }
 

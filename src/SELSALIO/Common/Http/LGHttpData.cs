@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Net.Http;
 using System.Text;
+using BestHTTP;
 using SELSALIO.Common.Events;
 using SELSALIO.Session;
 
@@ -9,8 +9,6 @@ namespace SELSALIO.Common.Http
 {
     public class LGHttpData : LGObject
     {
-        protected static HttpClient s_client = new HttpClient() { Timeout = TimeSpan.FromSeconds( 30 ) };
-
         protected Dictionary<string, string> m_headers = new Dictionary<string, string>();
         protected LGData m_request;
         protected byte[] m_response;
@@ -51,42 +49,26 @@ namespace SELSALIO.Common.Http
             ++m_query;
         }
 
-        // GET (body null) or POST text/xml; done(error) runs on the main thread unless cancelled.
+        // GET (body null) or POST text/xml through BestHTTP, as LGImage; done(error) runs on the main thread unless
+        // cancelled. An HTTP status from 400 on is the error.
         protected void send( string url, string body, Action<long> done )
         {
             int query = ++m_query;
             m_response = null;
-            url = UnityEngine.Engine.rewriteUrl( url );
-            if ( url == null )
+            HTTPRequest request = new HTTPRequest( new Uri( url ), body == null ? HTTPMethods.Get : HTTPMethods.Post, ( r, response ) =>
             {
-                UnityEngine.Engine.post( () => { if ( query == m_query ) done( 1 ); } );
-                return;
-            }
-
-            HttpRequestMessage m = new HttpRequestMessage( body == null ? HttpMethod.Get : HttpMethod.Post, url );
-            foreach ( KeyValuePair<string, string> h in m_headers ) m.Headers.TryAddWithoutValidation( h.Key, h.Value );
-            if ( body != null ) m.Content = new StringContent( body, Encoding.UTF8, "text/xml" );
-
-            s_client.SendAsync( m ).ContinueWith( t =>
-            {
-                byte[] bytes = null;
-                long error = 1;
-                try
-                {
-                    HttpResponseMessage r = t.Result;
-                    bytes = r.Content.ReadAsByteArrayAsync().Result;
-                    error = (int)r.StatusCode >= 400 ? (int)r.StatusCode : 0;
-                }
-                catch ( Exception )
-                {
-                }
-                UnityEngine.Engine.post( () =>
-                {
-                    if ( query != m_query ) return;
-                    m_response = error == 0 ? bytes : null;
-                    done( error );
-                } );
+                if ( query != m_query ) return;
+                long error = response == null ? 1 : response.StatusCode >= 400 ? response.StatusCode : 0;
+                m_response = error == 0 ? response.Data : null;
+                done( error );
             } );
+            foreach ( KeyValuePair<string, string> h in m_headers ) request.AddHeader( h.Key, h.Value );
+            if ( body != null )
+            {
+                request.AddHeader( "Content-Type", "text/xml; charset=utf-8" );
+                request.RawData = Encoding.UTF8.GetBytes( body );
+            }
+            request.Send();
         }
     }
 }
