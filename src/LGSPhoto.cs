@@ -1,5 +1,6 @@
 using SELSALIO.Common;
 using SELSALIO.Common.Events;
+using SELSALIO.Common.Http;
 using SELSALIO.Common.Navigator;
 using SELSALIO.Models;
 using SELSALIO.Session;
@@ -167,7 +168,7 @@ public class LGSPhoto : LGNavigatorScene
     {
         LGApplication.app().modalmanager().modalWaitHide(true);
         LGMUserPhoto aPhoto;
-        if (e.isError() || ((SELSALIO.Common.Http.LGHttpData)e.m_data).responseData().isError())
+        if (e.isError() || ((LGHttpData)e.m_data).responseData().isError())
         {
             return;
         }

@@ -111,22 +111,25 @@ public class ProfileTests
 	public void savesTheProfileAndTheNextStartLogsOnAsIt()
 	{
 		using ServerProcess server = new ServerProcess();
-		HostProcess app = new HostProcess(server);
-		profile(app);
-		app.send("type Login ab");
-		app.send("tap onSaveTouch LGVProfile");
-		Assert.Contains("The profile is not saved", at(app, "scene LGSError"));
-		Assert.DoesNotContain("/profile/common/save", server.log());
-		app.send("tap onBackTouch Navbar");
-		at(app, "scene LGSProfile");
-		foreach (string command in new[] { "type Login bobby", "type Nick Bobby", "type Password pw123", "type Birthday 1990-05-01",
-			"tap onGenderTouch LGVProfile", "tap onNextTouch LGVPicker", "tap onDoneTouch LGVPicker",
-			"tap onCountryTouch LGVProfile", "tap onNextTouch LGVPicker", "tap onNextTouch LGVPicker", "tap onDoneTouch LGVPicker",
-			"tap onLanguageTouch LGVProfile", "tap onNextTouch LGVPicker", "tap onDoneTouch LGVPicker", "tap onSaveTouch LGVProfile" })
-			app.send(command);
-		Assert.True(serverSaw(server, "profile/common/save id=[0-9]+ user=1 -> ok"));
-		app.Dispose();
-		using HostProcess again = new HostProcess(server, data: app.m_data);
+		string data;
+		using (HostProcess app = new HostProcess(server))
+		{
+			data = app.m_data;
+			profile(app);
+			app.send("type Login ab");
+			app.send("tap onSaveTouch LGVProfile");
+			Assert.Contains("The profile is not saved", at(app, "scene LGSError"));
+			Assert.DoesNotContain("/profile/common/save", server.log());
+			app.send("tap onBackTouch Navbar");
+			at(app, "scene LGSProfile");
+			foreach (string command in new[] { "type Login bobby", "type Nick Bobby", "type Password pw123", "type Birthday 1990-05-01",
+				"tap onGenderTouch LGVProfile", "tap onNextTouch LGVPicker", "tap onDoneTouch LGVPicker",
+				"tap onCountryTouch LGVProfile", "tap onNextTouch LGVPicker", "tap onNextTouch LGVPicker", "tap onDoneTouch LGVPicker",
+				"tap onLanguageTouch LGVProfile", "tap onNextTouch LGVPicker", "tap onDoneTouch LGVPicker", "tap onSaveTouch LGVProfile" })
+				app.send(command);
+			Assert.True(serverSaw(server, "profile/common/save id=[0-9]+ user=1 -> ok"));
+		}
+		using HostProcess again = new HostProcess(server, data: data);
 		Assert.Contains("Nick/UILabel: Bobby", at(again, "scene LGSLogonLast"));
 		again.send("tap onEnterTouch");
 		at(again, "scene LGSLobby");
