@@ -85,7 +85,7 @@ public class NardiTests
 			"tap onTimeTurnTouch LGVNardidConvention", "tap onPrevTouch LGVPicker", "tap onDoneTouch LGVPicker",
 			"tap onVyborCvetaTouch LGVNardidConvention", "tap onNextTouch LGVPicker", "tap onDoneTouch LGVPicker",
 			"tap onTouch ChangeMars", "tap onChangeMarsChange LGVNardidConvention",
-			"tap onTouch Private", "tap onPrivateChange LGVNardidConvention", "type Password k3y", "tap onPasswordEnd LGVNardidConvention" })
+			"tap onTouch Private", "tap onPrivateChange LGVNardidConvention", "type Password k&3y", "tap onPasswordEnd LGVNardidConvention" })
 			a.send(command);
 		string form = a.showUntil("TimeTurn/Label: 1:00");
 		Assert.Contains("Bet/Label: 100", form);
@@ -95,7 +95,7 @@ public class NardiTests
 		Assert.Matches("/table/convention id=\\d+ user=1 -> ok", server.log());
 		// The form's choices are the convention sent, which the program keeps for the next table.
 		string kept = System.IO.File.ReadAllText(System.IO.Directory.GetFiles(System.IO.Path.Combine(a.m_data, "data"), "game.7.1.*.convention")[0]);
-		foreach (string attr in new[] { "bet=\"10000\"", "turntime=\"60\"", "roundtime=\"180\"", "color=\"2\"", "mars=\"1\"", "key=\"k3y\"" })
+		foreach (string attr in new[] { "bet=\"10000\"", "turntime=\"60\"", "roundtime=\"180\"", "color=\"2\"", "mars=\"1\"", "key=\"k&amp;3y\"" })
 			Assert.Contains(attr, kept);
 	}
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Security;
 using System.Xml;
 using UnityEngine;
 
@@ -151,7 +152,7 @@ namespace SELSALIO.Common
                         return null;
                 }
 		    }
-            return null;
+            return node(path);
 	    }
 	    public LGData nodeAdd(LGData node)
 	    {
@@ -211,7 +212,7 @@ namespace SELSALIO.Common
             {
                 if (i == names.Length - 1)
                 {
-                    return (i >= 0 && i < data.m_attrs.Count)? (string)data.m_attrs[names[i]]: null;
+                    return (string)data.m_attrs[names[i]];
                 }
             }
 		    return null;
@@ -300,7 +301,7 @@ namespace SELSALIO.Common
                 {
                     if (cdata.m_attrs[names[i]] == null)
                         cdata.m_keys.Add(names[i]);
-                    cdata.m_attrs.Add(names[i], data);
+                    cdata.m_attrs[names[i]] = data;
                 }
                 else
                 {
@@ -320,7 +321,7 @@ namespace SELSALIO.Common
                 {
                     if (cdata.m_attrs[names[i]] == null)
                         cdata.m_keys.Add(names[i]);
-                    cdata.m_attrs.Add(names[i], data);
+                    cdata.m_attrs[names[i]] = data;
                 }
                 else
                 {
@@ -340,7 +341,7 @@ namespace SELSALIO.Common
                 {
                     if (cdata.m_attrs[names[i]] == null)
                         cdata.m_keys.Add(names[i]);
-                    cdata.m_attrs.Add(names[i],data.ToString());
+                    cdata.m_attrs[names[i]] = data.ToString();
                 }
                 else
                 {
@@ -360,7 +361,7 @@ namespace SELSALIO.Common
                 {
                     if (cdata.m_attrs[names[i]] == null)
                         cdata.m_keys.Add(names[i]);
-                    cdata.m_attrs.Add(names[i], data.ToString());
+                    cdata.m_attrs[names[i]] = data.ToString();
                 }
                 else
                 {
@@ -380,7 +381,7 @@ namespace SELSALIO.Common
                 {
                     if (cdata.m_attrs[names[i]] == null)
                         cdata.m_keys.Add(names[i]);
-                    cdata.m_attrs.Add(names[i], data ? "1" : "0");
+                    cdata.m_attrs[names[i]] = data ? "1" : "0";
                 }
                 else
                 {
@@ -463,6 +464,7 @@ namespace SELSALIO.Common
 						this.endElement(xmlreader);
                     break;
                 case XmlNodeType.Text:
+                    m_current.m_data += xmlreader.Value;
                     break;
                 case XmlNodeType.CDATA:
                     break;
@@ -519,13 +521,13 @@ namespace SELSALIO.Common
             data += "<" + m_name;
             int i, j;
             for (i = 0; i < m_attrs.Count; i++)
-                data += " " + m_keys[i] + "=\"" + m_attrs[m_keys[i]] + "\"";
+                data += " " + m_keys[i] + "=\"" + SecurityElement.Escape((string)m_attrs[m_keys[i]]) + "\"";
             if (m_nodes.Count == 0)
             {
                 if (m_data == null || m_data.Length == 0)
                     return data + "/>";
             }
-            data += ">" + (m_data != null && m_data.Length> 0 ? m_data : string.Empty);
+            data += ">" + (m_data != null && m_data.Length> 0 ? SecurityElement.Escape(m_data) : string.Empty);
             for (j = 0; j < m_nodes.Count; j++)
                 data += node(j).toString();
             data += "</" + m_name + ">";
@@ -538,13 +540,13 @@ namespace SELSALIO.Common
             data += "<" + m_name;
             int i, j;
             for (i = 0; i < m_attrs.Count; i++)
-                data += " " + m_keys[i] + "=\"" + m_attrs[m_keys[i]] + "\"";
+                data += " " + m_keys[i] + "=\"" + SecurityElement.Escape((string)m_attrs[m_keys[i]]) + "\"";
             if (m_nodes.Count == 0)
             {
                 if (m_data == null || m_data.Length == 0)
                     return data + "/>";
             }
-            data += ">" + (m_data != null && m_data.Length > 0 ? m_data : string.Empty);
+            data += ">" + (m_data != null && m_data.Length > 0 ? SecurityElement.Escape(m_data) : string.Empty);
             for (j = 0; j < m_nodes.Count; j++)
                 data += "\n  " + node(j).toString();
             data += "</" + m_name + ">";

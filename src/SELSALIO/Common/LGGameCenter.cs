@@ -162,6 +162,8 @@ namespace SELSALIO.Common
             if (m_timer)
 			{
 				m_timer = false;
+				UM_GameServiceManager.OnPlayerConnected -= OnPlayerConnected;
+				UM_GameServiceManager.OnPlayerDisconnected -= OnPlayerDisconnected;
 			}
 		}
 		public void wake()

@@ -235,6 +235,7 @@ namespace SELSALIO.Common
             if (response == null)
             {
                 LGApplication.log("Request Finished! Request failed!");
+                this.onToHttp(LGEvent.lgEvent("LGEventImageUploaded", 1, this, this));
                 return;
             }
 
@@ -242,7 +243,11 @@ namespace SELSALIO.Common
 
             LGData data = LGData.lgDataFromString(response.DataAsText);
             int error = 0;
-            if (data.name() == "ok")
+            if (data == null)
+            {
+                error = 1;
+            }
+            else if (data.name() == "ok")
             {
                 m_url = data.attrStr("url");
             }

@@ -37,7 +37,10 @@ namespace SELSALIO.Common
 
         public override bool create ()
         {
-            base.create ();
+            if (!base.create ())
+            {
+                return false;
+            }
 
             m_timeCreate = LGApplication.now ();
             m_timeDestroy = 0;

@@ -393,6 +393,7 @@ namespace SELSALIO.Common
 
                     m_isGlobalAuth = false;
                 }
+                return;
             }
 
             int validForSecs = m_vkApi.TokenValidFor();

@@ -364,14 +364,14 @@ namespace SELSALIO.Common
 
             bool needMC = (m_currentUnstableStates.Count > 0) ? true : false;
 
-            m_currentStates.Add (state);
-
-            updateUnstableStatesContainStableState (state);
-
-            if (needMC && m_currentUnstableStates.Count == 0)
+            if (needMC && !m_currentUnstableStates.Exists (u => u.m_states.Contains (state)))
             {
                 return null;
             }
+
+            m_currentStates.Add (state);
+
+            updateUnstableStatesContainStableState (state);
 
             state.doStep();
 

@@ -59,6 +59,7 @@ namespace SELSALIO.Session
         public static string eventDrop                      = "/event/user/drop";
         public static string eventKill                      = "/event/user/kill";
         public static string eventTimeout                   = "/event/user/timeout";
+        public static string eventMessage                   = "/event/chat/message";
 
         //------------------------------------------------------------------
         // session states
@@ -755,7 +756,7 @@ namespace SELSALIO.Session
                 // original callback sees the reply. With no match, a is null and the session
                 // closes in onServerMsg.
                 LGSessionRequest a = (LGSessionRequest)m_srvRequest[ r.m_index ];
-                a.msgSet( r.msg() );
+                if ( a != null ) a.msgSet( r.msg() );
                 onServerMsg( a );
             }
         }
@@ -1598,11 +1599,6 @@ namespace SELSALIO.Session
         {
             if ( m_state != stateCreate && m_state != stateConfig && m_state != stateClose ) return false;
 
-            if ( login == null || password == null ) 
-            {
-                login = "<default-login>";
-                password = "<default-password>";
-            }
             if ( login == null || password == null ) return false;
             if ( login.Length < 1 || password.Length < 1 ) return false;
 
@@ -2293,7 +2289,7 @@ namespace SELSALIO.Session
             }
             
             String secret = string.Empty;
-            if ( data.isError() )
+            if ( data == null || data.isError() )
             {
                 LGApplication.log( "SESSION: secret key not found" );
                 eventSend( eventSecret, s, 1 );
@@ -3085,7 +3081,7 @@ namespace SELSALIO.Session
             {
             }
 
-            LGApplication.app().manager().eventSend( this, eventBlock, this, r.error() );
+            LGApplication.app().manager().eventSend( this, eventMessage, this, r.error() );
             if ( r.isError() )
             {
                 close( errorUnknown );
