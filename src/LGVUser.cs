@@ -207,7 +207,7 @@ public class LGVUser : LGVObject
 		// onUpdate fills the view once eventMinimal arrives.
 		if( m_user.isValid( LGMUser.dataMinimal ) )
 		{
-			m_avatar.showIndicator();
+			if(m_avatar) m_avatar.showIndicator();
 			m_user.avatarDownload();
 			fill_view();
 		}
@@ -238,7 +238,7 @@ public class LGVUser : LGVObject
 		// Starts the avatar download; onAvatarDownload puts the image on the avatar when it
 		// finishes.
 		eventSign( m_user.eventAvatarDownloaded , onAvatarDownload );
-		m_avatar.showIndicator();
+		if(m_avatar) m_avatar.showIndicator();
 		m_user.avatarDownload();
 
 		fill_view();
@@ -341,6 +341,7 @@ public class LGVUser : LGVObject
 		m_notify = this.find<UIWidget>("Notify");
 
 		m_rating = this.find<LGVUserRating>("Rating");
+		m_status = this.find<LGVUserStatus>("Status");
 
 		// Needs a UIWidget on this object; its depth is passed on to the sub-views.
 		setSubviewHeight(this.GetComponent<UIWidget>().depth);
