@@ -8,13 +8,12 @@ public class FriendManager : MonoBehaviour
 	public Image i;
 	
 	/// <summary>
-	/// LoadImage resizes the texture to the photo's own size. The sprite rect still assumes a
-	/// 200×200 photo.
+	/// LoadImage resizes the texture to the photo's own size; the sprite takes the whole photo.
 	/// </summary>
 	public void setUpImage(byte[] photo)
 	{
 		Texture2D result = new Texture2D(200, 200);
 		result.LoadImage(photo);
-		i.sprite = Sprite.Create(result, new Rect(0f, 0f, 200f, 200f), new Vector2(0.5f, 0.5f));
+		i.sprite = Sprite.Create(result, new Rect(0f, 0f, result.width, result.height), new Vector2(0.5f, 0.5f));
 	}
 }

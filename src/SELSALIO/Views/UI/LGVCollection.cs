@@ -35,11 +35,12 @@ namespace SELSALIO.Views.UI
 		}
 		
 		/// <summary>
-		/// Leaves m_rows and m_direction at their default values.
+		/// One cell per line; leaves m_direction at its default value.
 		/// </summary>
 		public LGVCollection(LGNavigatorScene parent, string name, Action<LGEvent> callback)
 			: base(parent, name, callback)
 		{
+			m_rows = 1;
 		}
 
 		public override void ScrollLoaded(LGEvent e)
