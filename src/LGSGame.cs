@@ -96,6 +96,7 @@ public class LGSGame : LGNavigatorScene {
 		LGEvent e = (LGEvent)o;
 		LGSessionRequest a = (LGSessionRequest)e.m_data;
 		if (a.isError()) {
+			m_navigator.scenePopToAndPush(new string[] {"LGSQuick"} , "LGSError" , localizable("errors.error20002" , "Error"));
 			return;
 		}
 		LGData re = a.msg().node("table");

@@ -175,7 +175,7 @@ public class LGSPhoto : LGNavigatorScene
         aPhoto = m_user.m_photoList[m_currentSelected];
         m_user.photoDel(aPhoto, false);
         m_PhotoPlaces[m_currentSelected].gameObject.SetActive(false);
-        Destroy(m_PhotoPlaces[m_currentSelected]);
+        Destroy(m_PhotoPlaces[m_currentSelected].gameObject);
         m_PhotoPlaces.RemoveAt(m_currentSelected);
         m_grid.Reposition();
         if (m_currentSelected < m_PhotoPlaces.Count)
