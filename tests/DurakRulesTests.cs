@@ -327,4 +327,40 @@ public class DurakRulesTests : IDisposable
 		turn("7D", 4, 1);
 		Assert.Equal(after, field());
 	}
+
+	// The shuffle's answer names card ids and the deck holds them in that order; a field made from a card list is one row,
+	// and a field of two rows (attack, beat) finds a card by its row and its place in the row.
+	[Fact]
+	public void theDeckAndTheFieldKeepTheCardsTheyAreGiven()
+	{
+		LGMCardDeck deck = LGMCardDeck.deck(36);
+		List<int> ids = deck.deck().Select(c => c.m_id).ToList();
+		deck.shuffleMake(deck.shuffleTry(string.Join(",", Enumerable.Range(0, 36).Reverse())));
+		Assert.Equal(Enumerable.Reverse(ids), deck.cards().Select(c => c.m_id));
+
+		Assert.Equal("7,20", LGMCardField.field("7,20").toString());
+		LGMCardField field = LGMCardField.field();
+		field.m_rows = 2;
+		field.cardSet(LGMCard.card(card("7S")), 0);
+		field.cardSet(LGMCard.card(card("8S")), 1);
+		field.cardSet(LGMCard.card(card("9D")), 2);
+		Assert.Equal(card("9D"), field.cardFindByRow(0, 1).m_id);
+		Assert.Equal(card("8S"), field.cardFindByRow(1, 0).m_id);
+	}
+
+	// Made movable, a card is movable whatever it was; the rest may be made unmovable, also when the card is not there.
+	[Fact]
+	public void cardsMadeMovableStayMovable()
+	{
+		LGMCardCollection hand = LGMCardCollection.collection("5,6,7");
+		Func<string> movable = () => string.Join(",", hand.cards().Where(c => c.isMovable()).Select(c => c.m_id));
+		hand.cardPropertyMovable(5, true, false);
+		Assert.Equal("5,6,7", movable());
+		hand.cardsPropertyMovable("5,6", true, true);
+		Assert.Equal("5,6", movable());
+		hand.cardsPropertyMovable(true);
+		Assert.Equal("5,6,7", movable());
+		Assert.Null(hand.cardPropertyMovable(9, true, true));
+		Assert.Equal("", movable());
+	}
 }

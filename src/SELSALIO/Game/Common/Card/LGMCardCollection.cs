@@ -189,8 +189,9 @@ namespace SELSALIO.Game.Common.Card
     public LGMCard cardPropertyMovable(int cid, bool movable, bool restUnmovable)
     {
       LGMCard card = cardFind(cid);
-      if (movable) card.m_property = card.m_property ^ LGCardProperty.LGCardPropertyUnmovable; else
-        card.m_property |= LGCardProperty.LGCardPropertyUnmovable;
+      if (card != null)
+        if (movable) card.m_property &= ~LGCardProperty.LGCardPropertyUnmovable; else
+          card.m_property |= LGCardProperty.LGCardPropertyUnmovable;
       if (restUnmovable)
       {
         for (int i = 0; i < m_cards.Count; i++)
@@ -212,7 +213,7 @@ namespace SELSALIO.Game.Common.Card
       for (int i = 0; i < lstCards.cards().Count; i++)
       {
         LGMCard card = lstCards.cards()[i];
-        if (movable) card.m_property = card.m_property ^ LGCardProperty.LGCardPropertyUnmovable; else
+        if (movable) card.m_property &= ~LGCardProperty.LGCardPropertyUnmovable; else
           card.m_property |= LGCardProperty.LGCardPropertyUnmovable;
       }
       if (restUnmovable)
@@ -234,7 +235,7 @@ namespace SELSALIO.Game.Common.Card
       {
         if (m_cards[i].m_gap) continue;
         LGMCard card = m_cards[i];
-        if (movable) card.m_property = card.m_property ^ LGCardProperty.LGCardPropertyUnmovable; else
+        if (movable) card.m_property &= ~LGCardProperty.LGCardPropertyUnmovable; else
           card.m_property |= LGCardProperty.LGCardPropertyUnmovable;
       }
     }

@@ -146,7 +146,7 @@ namespace SELSALIO.Game.Common.Card
     // Load cards from string.
     public LGMCardContainer fromString(string cards)
     {
-      string[] arrayCards = cards.Split(new char[]{','});
+      string[] arrayCards = cards.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries);
       for (int i = 0; i < arrayCards.Length; i++)
       {
         int cardId = arrayCards[i].stringToInt();

@@ -193,7 +193,7 @@ namespace SELSALIO.Game.Common.Card
       {
         for (int i = 0; i < m_deck.Count; i++)
         {
-          LGMCard src = m_deck[order.attrInt("c" + i)];
+          LGMCard src = m_deck.Find(c => c.m_id == order.attrInt("c" + i));
           LGMCard card = LGMCard.card(src.m_id);
           card.move(null, this);
         }

@@ -7,7 +7,7 @@ namespace SELSALIO.Game.Common.Card
 {
   public class LGMCardField: LGMCardCollection
   {
-    public int m_rows;
+    public int m_rows = 1;
 
     public LGMCardField(): base() {}
     //
@@ -25,7 +25,7 @@ namespace SELSALIO.Game.Common.Card
     // Get card on row by place.
     public LGMCard cardFindByRow(int row, int place)
     {
-      return cardAt(row * m_rows + place);
+      return cardAt(place * m_rows + row);
     }
 
     //
