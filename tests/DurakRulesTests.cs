@@ -328,6 +328,17 @@ public class DurakRulesTests : IDisposable
 		Assert.Equal(after, field());
 	}
 
+	// Four hands of six take the whole 24-card deck: the last card dealt names the trump.
+	[Fact]
+	public void aDealThatTakesTheWholeDeckShowsItsLastCardAsTheTrump()
+	{
+		table(1, 24, 4, false);
+		List<int> ids = LGMCardDeck.deck(24).deck().Select(c => c.m_id).ToList();
+		receive("<ShuffleDeck " + string.Concat(ids.Select((c, i) => "c" + i + "=\"" + c + "\" ")) + "/>");
+		Assert.Equal(0, m_game.m_deck.cardCount());
+		Assert.Equal(ids[0], m_game.m_trump.m_id);
+	}
+
 	// The shuffle's answer names card ids and the deck holds them in that order; a field made from a card list is one row,
 	// and a field of two rows (attack, beat) finds a card by its row and its place in the row.
 	[Fact]

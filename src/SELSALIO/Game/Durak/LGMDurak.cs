@@ -648,6 +648,7 @@ namespace SELSALIO.Game.Durak
 			} else {
 				m_kozyrpiece = b.m_id;
 				m_empty = true;
+				m_trump.m_id = m_kozyrpiece;
 				(m_trump.m_view as LGVCardTrump).m_showCard = false;
 				(m_trump.m_view as LGVCardTrump).m_showSuit = true;
 				(m_trump.m_view as LGVCardTrump).update ();
@@ -666,6 +667,7 @@ namespace SELSALIO.Game.Durak
 
 			int minValue = ((int)m_kozyrsuite + 1) * LGMCard.piecesInSuit;
 			m_deckcount = m_deck.cardCount();
+			m_current = 0;
 			for(ctr = 0; ctr < 6; ctr++) {
 				if (placeAt (ctr) == null) {
 					continue;
