@@ -339,6 +339,18 @@ public class DurakRulesTests : IDisposable
 		Assert.Equal(ids[0], m_game.m_trump.m_id);
 	}
 
+	// A place that declines the next round does not light up as one that accepts it.
+	[Fact]
+	public void aPlaceThatDeclinesTheRoundDoesNotShine()
+	{
+		table(1, 36, 2, false);
+		SELSALIO.Game.Common.Place.LGMGamePlace place = m_game.placeAt(0);
+		place.roundBeginOffer();
+		place.roundBeginVote(false);
+		Assert.Equal(SELSALIO.Game.Common.Place.LGMGamePlace.LGMGamePlaceState.LGMGamePlaceStateOccupyVote, place.m_state);
+		Assert.NotEqual(SELSALIO.Game.Common.Place.LGMGamePlace.LGMGamePlaceLight.LGMGamePlaceLightGreen, place.m_light);
+	}
+
 	// The shuffle's answer names card ids and the deck holds them in that order; a field made from a card list is one row,
 	// and a field of two rows (attack, beat) finds a card by its row and its place in the row.
 	[Fact]

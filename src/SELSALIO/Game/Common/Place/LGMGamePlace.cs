@@ -524,7 +524,7 @@ namespace SELSALIO.Game.Common.Place
 
         public void roundBeginVote(bool vote)
         {
-            if (m_state != LGMGamePlaceState.LGMGamePlaceStateMiss)
+            if (vote && m_state != LGMGamePlaceState.LGMGamePlaceStateMiss)
             {
                 m_state = LGMGamePlaceState.LGMGamePlaceStateShine;
                 m_light = LGMGamePlaceLight.LGMGamePlaceLightGreen;
