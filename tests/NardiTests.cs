@@ -252,4 +252,27 @@ public class NardiTests
 		a.send("tap onTouch User1");
 		Assert.True(a.expect("open LGSUserInfo"));
 	}
+
+	private class RunningNardi : SELSALIO.Game.Nardi.LGANardi
+	{
+		public RunningNardi() { m_gameRun = true; }
+	}
+
+	// An offer queued behind a turn waits while that turn animates, and comes once the animation ends.
+	[Fact]
+	public void anOfferWaitsForTheTurnQueuedBeforeIt()
+	{
+		SELSALIO.Game.Nardi.LGMNardi model = new SELSALIO.Game.Nardi.LGMNardi { m_adapterHelper = new RunningNardi() };
+		model.m_offerQueue = new System.Collections.Generic.Queue<SELSALIO.Common.LGCallback>();
+		model.m_turnQueue = new System.Collections.Generic.Queue<SELSALIO.Common.LGCallback>();
+		System.Collections.Generic.List<string> seen = new System.Collections.Generic.List<string>();
+		Action<object> turn = o => { seen.Add("turn"); model.m_animate++; }, offer = o => seen.Add("offer");
+		model.m_animate = 1;
+		model.addTurnToTheQueue(SELSALIO.Common.LGCallback.lgCallback(model, turn));
+		model.addOfferToTheQueue(SELSALIO.Common.LGCallback.lgCallback(model, offer));
+		model.m_animate--;
+		Assert.Equal(new[] { "turn" }, seen);
+		model.m_animate--;
+		Assert.Equal(new[] { "turn", "offer" }, seen);
+	}
 }

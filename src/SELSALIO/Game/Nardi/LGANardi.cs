@@ -78,7 +78,7 @@ namespace SELSALIO.Game.Nardi
             if (gameId() == 7)
                 lGVGameCreateObject = Resources.Load(LGApplication.getPathToPrefab("game/nardi/LGVNardidConvention"));
             else
-                lGVGameCreateObject = Resources.Load(LGApplication.getPathToPrefab("LGVNardikConvention"));
+                lGVGameCreateObject = Resources.Load(LGApplication.getPathToPrefab("game/nardi/LGVNardikConvention"));
 			GameObject lGVGameCreateGameObject = NGUITools.AddChild(content.gameObject, lGVGameCreateObject as GameObject);
 			m_conventionView = lGVGameCreateGameObject.GetComponentInChildren<LGVNardiConvention>();
             UIWidget w = lGVGameCreateGameObject.GetComponent<UIWidget>();

@@ -59,6 +59,7 @@ namespace SELSALIO.Game.Nardi
                     LGCallback turn = m_turnQueue.Dequeue();
                     if( turn!=null ) turn.execute();
                 }
+                if( _m_animate > 0 || m_turnQueue!=null && m_turnQueue.Count > 0 ) return; // действие выполняется или ходы ещё в очереди
                 if( m_offerQueue!=null && m_offerQueue.Count > 0 ) {
                     LGCallback offer = m_offerQueue.Dequeue();
                     if( offer!=null ) offer.execute();

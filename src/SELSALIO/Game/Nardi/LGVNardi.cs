@@ -123,7 +123,7 @@ namespace SELSALIO.Game.Nardi
 
                 if (valueFirstDice1 > 0 && valueFirstDice2 > 0)
                 {
-                    return;
+                    // both first dice are out: no first-dice window, the colours and the panel still follow
                 }
                 else if (valueFirstDice1 > 0)
                 {

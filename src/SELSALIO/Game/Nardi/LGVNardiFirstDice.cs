@@ -283,7 +283,7 @@ namespace SELSALIO.Game.Nardi
         
         public void setLowPriorityDiceWithValue(int value, LGMGamePlace place)
         {
-            setLastState (LGNardiFirstDiceState.LGNardiFirstDiceStateLowPriorityTurn);
+            addToLastState (LGNardiFirstDiceState.LGNardiFirstDiceStateLowPriorityTurn);
 
             logMsg("<color=brown><b>" + System.Reflection.MethodBase.GetCurrentMethod().Name + " " + GetType().ToString() + "</b></color> m_nardi.m_animate = " + m_nardi.m_animate + " value = " + value);
 

@@ -32,7 +32,7 @@ namespace SELSALIO.Game.Nardi
 				LGMNardiPanel oldValue = _m_model;
 				_m_model = value;
 				
-				if (oldValue != null)
+				if (oldValue != null && _m_model == null)
 				{
 					this.destroy();
 				}
