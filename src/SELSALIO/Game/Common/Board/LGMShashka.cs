@@ -20,7 +20,7 @@ namespace SELSALIO.Game.Common.Board
     m_view = null;
     m_cell = null;
     m_board = null;
-    m_king = false;
+    m_king = m_color > 2;
     m_select = false;
     m_active = false;
   }

@@ -489,7 +489,7 @@ namespace SELSALIO.Game.Common.Board
     
     public bool isShashka(LGMShashka shashka)
     {
-        return m_shashkas.Contains(shashka); 
+        return m_shashkas != null && m_shashkas.Contains(shashka);
     }
     
     public void addShashka(LGMShashka shashka)
