@@ -450,7 +450,7 @@ namespace SELSALIO.Session
                 LGSessionRequest r = (LGSessionRequest)m_prxRequestReady.Dequeue();
                 // Removed from the table before the callback, so a callback that sends a new
                 // request does not find this one still listed.
-                m_prxRequest.Remove( r.m_index );
+                m_prxRequest.Remove( r.m_id );
 
                 r.cb().execute( LGEvent.lgEvent( string.Empty, r.error(), this, r ) );
             }
@@ -468,7 +468,7 @@ namespace SELSALIO.Session
             while ( m_srvRequestReady.Count > 0 )
             {
                 LGSessionRequest r = (LGSessionRequest)m_srvRequestReady.Dequeue();
-                m_srvRequest.Remove( r.m_index );
+                m_srvRequest.Remove( r.m_id );
 
                 // Requests with no callback, such as pushed commands with an unknown path, are
                 // broadcast as an event named by the request path.
@@ -648,7 +648,7 @@ namespace SELSALIO.Session
             // Proxy ids count up from 1 per session and are reset by clean(). The request stays in
             // the wait queue until onUpdate finds a free pack.
             r.m_id = ++m_prxRequestCount;
-            m_prxRequest[ r.m_index ] = r;
+            m_prxRequest[ r.m_id ] = r;
             m_prxRequestWait.Enqueue( r );
 
             return true;
@@ -722,7 +722,7 @@ namespace SELSALIO.Session
         {
             // Server ids count separately from proxy ids and are also reset by clean().
             r.m_id = ++m_srvRequestCount;
-            m_srvRequest[ r.m_index ] = r;
+            m_srvRequest[ r.m_id ] = r;
             m_srvRequestWait.Enqueue( r );
 
             return true;
@@ -752,10 +752,10 @@ namespace SELSALIO.Session
             }
             else if ( r.isMsg() )
             {
-                // The answer is matched to the pending request by index and copied into it, so the
+                // The answer is matched to the pending request by id and copied into it, so the
                 // original callback sees the reply. With no match, a is null and the session
                 // closes in onServerMsg.
-                LGSessionRequest a = (LGSessionRequest)m_srvRequest[ r.m_index ];
+                LGSessionRequest a = (LGSessionRequest)m_srvRequest[ r.m_id ];
                 if ( a != null ) a.msgSet( r.msg() );
                 onServerMsg( a );
             }

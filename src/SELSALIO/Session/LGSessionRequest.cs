@@ -5,7 +5,6 @@ namespace SELSALIO.Session
     public class LGSessionRequest : LGObject
     {
         public int m_id;
-        public int m_index { get { return m_id; } }
 
         protected LGData m_cmd;
         protected LGData m_msg;
