@@ -2284,7 +2284,7 @@ namespace SELSALIO.Session
                 LGApplication.log( "LGSession onSecretKey error" );
                 // On failure the event sender is the social name taken from the request, with
                 // error 1.
-                eventSend( eventSecret, s, 1 );
+                eventSend( eventSecret, s, errorUnknown );
                 return;
             }
             
@@ -2292,7 +2292,7 @@ namespace SELSALIO.Session
             if ( data == null || data.isError() )
             {
                 LGApplication.log( "SESSION: secret key not found" );
-                eventSend( eventSecret, s, 1 );
+                eventSend( eventSecret, s, errorUnknown );
                 return;
             }
 
@@ -2300,14 +2300,14 @@ namespace SELSALIO.Session
             if(secret == null)
             {
                 LGApplication.log( "SESSION: secret key not found" );
-                eventSend( eventSecret, s, 1 );
+                eventSend( eventSecret, s, errorUnknown );
                 return;
             }
 
             if ( secret.Length < 1 )
             {
                 LGApplication.log( "SESSION: secret key not found" );
-                eventSend( eventSecret, s, 1 );
+                eventSend( eventSecret, s, errorUnknown );
                 return;
             }
 
@@ -2315,7 +2315,7 @@ namespace SELSALIO.Session
 
             // On success the event sender is the secret itself, with error 0, ready for
             // loginSocial.
-            eventSend( eventSecret, secret, 0);
+            eventSend( eventSecret, secret, errorNone);
         }
         //------------------------------------------------------------------ lgsession
 
