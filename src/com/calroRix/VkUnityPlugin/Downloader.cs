@@ -21,9 +21,7 @@ namespace com.calroRix.VkUnityPlugin
 		private IEnumerator _download(string url,Action<WWW, object[]> doWhenFinished, object[] parameters)
 		{
 
-			string _request = url;
-
-			WWW www = new WWW(Uri.EscapeUriString(_request)); 
+			WWW www = new WWW(Uri.EscapeUriString(url)); 
 			yield return www;
 
 			if (doWhenFinished != null)
