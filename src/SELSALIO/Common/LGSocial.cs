@@ -25,7 +25,7 @@ namespace SELSALIO.Common
         public static string LG_EVENT_SOCIAL_POST_OK = "/e/social/post/ok";
         public static string LG_EVENT_SOCIAL_POST_VK = "/e/social/post/vk";
 
-        private int g_social1;
+        private int m_currentSocial;
 
         public static string FBAppId;
         public static List<string> FBScope;
@@ -203,7 +203,7 @@ namespace SELSALIO.Common
                 return;
             }
 
-            g_social1 = LG_SOCIAL_FB;
+            m_currentSocial = LG_SOCIAL_FB;
             m_isGlobalAuth = false;
 
             if (FBToken != null)
@@ -228,7 +228,7 @@ namespace SELSALIO.Common
                 return;
             }
             
-            g_social1 = LG_SOCIAL_VK;
+            m_currentSocial = LG_SOCIAL_VK;
             m_isGlobalAuth = true;
 
             if (VKToken != null)
@@ -276,7 +276,7 @@ namespace SELSALIO.Common
 
         public void resetSocial ()
         {
-            g_social1 = 0;
+            m_currentSocial = 0;
         }
 
         public void exitFB ()
@@ -323,7 +323,7 @@ namespace SELSALIO.Common
                 return;
             }
 
-            g_social1 = LG_SOCIAL_VK;
+            m_currentSocial = LG_SOCIAL_VK;
 
             if (!m_vkApi.isUserLoggedIn)
             {
