@@ -138,7 +138,7 @@ namespace SELSALIO.Bank
             {
 	            LGApplication.log("LGBank onGetStoreItems error");
 
-                ((LGObject)LGApplication.app().manager()).eventSend("LGEventBankLoaded", new ArrayList(), 1);
+                LGApplication.app().manager().eventSend("LGEventBankLoaded", new ArrayList(), 1);
 
                 return;
             }
@@ -536,7 +536,7 @@ namespace SELSALIO.Bank
             {
 	            logMsg("LGBank onGetPoints error");
                 
-                ((LGObject)LGApplication.app().manager()).eventSend("LGEventBankLoaded", new ArrayList(), 1);
+                LGApplication.app().manager().eventSend("LGEventBankLoaded", new ArrayList(), 1);
 
                 return;
             }
@@ -632,7 +632,7 @@ namespace SELSALIO.Bank
             {
 	            logMsg("LGBank onGetPoints error");
                 
-                ((LGObject)LGApplication.app().manager()).eventSend("LGEventBankLoaded", new ArrayList(), 1);
+                LGApplication.app().manager().eventSend("LGEventBankLoaded", new ArrayList(), 1);
 
                 return;
             }
