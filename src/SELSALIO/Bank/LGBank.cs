@@ -348,7 +348,7 @@ namespace SELSALIO.Bank
                             }
 
                             buy.m_price = LGCommon.stringToDouble(price_str);
-                            buy.m_currency = buy.m_currency = template.price.Substring(template.price.LastIndexOf(' ') + 1);
+                            buy.m_currency = template.price.Substring(template.price.LastIndexOf(' ') + 1);
                         }
 
                         break;
