@@ -138,7 +138,7 @@ namespace SELSALIO.Bank
             {
 	            LGApplication.log("LGBank onGetStoreItems error");
 
-                ((LGObject)LGApplication.app().manager()).eventSend("LGEventBankLoaded", new ArrayList(), 1);
+                LGApplication.app().manager().eventSend("LGEventBankLoaded", new ArrayList(), 1);
 
                 return;
             }
@@ -348,7 +348,7 @@ namespace SELSALIO.Bank
                             }
 
                             buy.m_price = LGCommon.stringToDouble(price_str);
-                            buy.m_currency = buy.m_currency = template.price.Substring(template.price.LastIndexOf(' ') + 1);
+                            buy.m_currency = template.price.Substring(template.price.LastIndexOf(' ') + 1);
                         }
 
                         break;
@@ -536,7 +536,7 @@ namespace SELSALIO.Bank
             {
 	            logMsg("LGBank onGetPoints error");
                 
-                ((LGObject)LGApplication.app().manager()).eventSend("LGEventBankLoaded", new ArrayList(), 1);
+                LGApplication.app().manager().eventSend("LGEventBankLoaded", new ArrayList(), 1);
 
                 return;
             }
@@ -632,7 +632,7 @@ namespace SELSALIO.Bank
             {
 	            logMsg("LGBank onGetPoints error");
                 
-                ((LGObject)LGApplication.app().manager()).eventSend("LGEventBankLoaded", new ArrayList(), 1);
+                LGApplication.app().manager().eventSend("LGEventBankLoaded", new ArrayList(), 1);
 
                 return;
             }
