@@ -185,11 +185,11 @@ namespace SELSALIO.Common
                     hy = image.height / 2 - width / 2;
                 }
 
-                Texture2D array = new Texture2D(width, width);
-                array.wrapMode = TextureWrapMode.Clamp;
-                array.SetPixels(image.GetPixels(hx, hy, width, width));
-                array.Apply(true);
-                m_image = array;
+                Texture2D square = new Texture2D(width, width);
+                square.wrapMode = TextureWrapMode.Clamp;
+                square.SetPixels(image.GetPixels(hx, hy, width, width));
+                square.Apply(true);
+                m_image = square;
             }
             byte[] data = m_image.EncodeToJPG(90);
             LGApplication.log("Sending: " + data);
