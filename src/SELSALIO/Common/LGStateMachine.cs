@@ -513,7 +513,7 @@ namespace SELSALIO.Common
                 return false;
             }
 
-            if ((object)m_currentStates [0] != (object)state)
+            if (m_currentStates [0] != state)
             {
                 return false;
             }
