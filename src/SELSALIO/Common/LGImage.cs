@@ -68,8 +68,7 @@ namespace SELSALIO.Common
 	    
 	    public static LGImage imageEmpty()
 	    {
-		    LGImage image = new LGImage();
-		    return image;
+		    return new LGImage();
 	    }
 	    
 	    public int id() {return m_id;}
