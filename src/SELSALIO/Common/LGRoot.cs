@@ -21,8 +21,7 @@ namespace SELSALIO.Common
 
         public GameObject ui ()
         {
-            GameObject obj = gameObject.GetComponentInParent<UIRoot> ().gameObject;
-            return obj;
+            return gameObject.GetComponentInParent<UIRoot> ().gameObject;
         }
         
         void Start ()
