@@ -179,14 +179,12 @@ namespace SELSALIO.Common
         
         public string urlAward(int aid)
         {
-            string url = app().isPhone() ? "http://img.gamecdn.example/apple/award/iphone/award_" + aid + "_120.png?" + LGCommon.getRndWord(6) : "http://img.gamecdn.example/apple/award/ipad/award_" + aid + "_240.png?" + LGCommon.getRndWord(6);
-            return url;
+            return app().isPhone() ? "http://img.gamecdn.example/apple/award/iphone/award_" + aid + "_120.png?" + LGCommon.getRndWord(6) : "http://img.gamecdn.example/apple/award/ipad/award_" + aid + "_240.png?" + LGCommon.getRndWord(6);
         }
         
         public string urlGift(int gid)
         {
-            string url = app().isPhone() ? "http://img.gamecdn.example/apple/gift/iphone/gift_" + gid + "_120.png?" + LGCommon.getRndWord(6) : "http://img.gamecdn.example/apple/gift/ipad/gift_" + gid + "_240.png?" + LGCommon.getRndWord(6);
-            return url;
+            return app().isPhone() ? "http://img.gamecdn.example/apple/gift/iphone/gift_" + gid + "_120.png?" + LGCommon.getRndWord(6) : "http://img.gamecdn.example/apple/gift/ipad/gift_" + gid + "_240.png?" + LGCommon.getRndWord(6);
         }
 
         public static void log(string text)
