@@ -11,7 +11,7 @@ namespace SELSALIO.Common
         private UM_PlayerTemplate m_player; 
         private bool m_wasError = false;
         private bool m_isSleep = false;
-    	private bool m_timer = false;
+    	private bool m_isAuthProcessing = false;
 
         public bool m_skip = false;
 	    
@@ -41,11 +41,11 @@ namespace SELSALIO.Common
                 eventSend(LGGameCenter.eventGameCenterAuth, this, 0);
                 return false;
             }
-            if (m_timer)
+            if (m_isAuthProcessing)
                 return true;
             
             m_wasError = false;
-            m_timer = true;
+            m_isAuthProcessing = true;
             if (m_player == null)
                 m_player = UM_GameServiceManager.Instance.Player;
             if (LGRoot.stanConnectionResult == 1)
@@ -78,7 +78,7 @@ namespace SELSALIO.Common
         {
             m_isSleep = false;
             m_wasError = false;
-            m_timer = false;
+            m_isAuthProcessing = false;
             UM_GameServiceManager.OnPlayerConnected -= OnPlayerConnected;
             UM_GameServiceManager.OnPlayerDisconnected -= OnPlayerDisconnected;
             if (m_player == null)
@@ -91,7 +91,7 @@ namespace SELSALIO.Common
         {
             m_isSleep = false;
             m_wasError = true;
-            m_timer = false;
+            m_isAuthProcessing = false;
             UM_GameServiceManager.OnPlayerConnected -= OnPlayerConnected;
             UM_GameServiceManager.OnPlayerDisconnected -= OnPlayerDisconnected;
             LGApplication.log("Game Center disconnected");
@@ -140,8 +140,8 @@ namespace SELSALIO.Common
         }
         public bool isAuthProcessing()
         {
-            Debug.Log("GameCenter isAuthProcessing = " + m_timer);
-            return m_timer;
+            Debug.Log("GameCenter isAuthProcessing = " + m_isAuthProcessing);
+            return m_isAuthProcessing;
         }
         public bool isAuthOk()
         {
@@ -159,9 +159,9 @@ namespace SELSALIO.Common
 		{
             m_isSleep = true;
             m_wasError = false;
-            if (m_timer)
+            if (m_isAuthProcessing)
 			{
-				m_timer = false;
+				m_isAuthProcessing = false;
 				UM_GameServiceManager.OnPlayerConnected -= OnPlayerConnected;
 				UM_GameServiceManager.OnPlayerDisconnected -= OnPlayerDisconnected;
 			}
