@@ -69,10 +69,10 @@ public class LGSHello : LGNavigatorScene
     }
     override protected void onEnter() {
 		LGApplication.log("<color=green>Enter " + GetType().ToString() + "</color>");
-		eventSign(((LGVNavBarLobby)m_navbar).eventBackTouch , new System.Action<LGEvent>(onEventNavbarBackTouch));
-        eventSign(((LGVToolBarLobby)m_toolbar).eventHelpTouch , new System.Action<LGEvent>(onEventHelpTouch));
-        eventSign(((LGVToolBarLobby)m_toolbar).eventProfileTouch , new System.Action<LGEvent>(onEventProfileTouch));
-        eventSign(((LGVToolBarLobby)m_toolbar).eventBankTouch , new System.Action<LGEvent>(onEventBankTouch));
+		eventSign(((LGVNavBarLobby)m_navbar).eventBackTouch , onEventNavbarBackTouch);
+        eventSign(((LGVToolBarLobby)m_toolbar).eventHelpTouch , onEventHelpTouch);
+        eventSign(((LGVToolBarLobby)m_toolbar).eventProfileTouch , onEventProfileTouch);
+        eventSign(((LGVToolBarLobby)m_toolbar).eventBankTouch , onEventBankTouch);
      }
 
     override protected void onLeave() {

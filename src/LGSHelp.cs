@@ -64,18 +64,18 @@ public class LGSHelp : LGNavigatorScene
 		nav.headerButtonVisible = false;
 		nav.notificationButtonVisible = true;
 		nav.optionButtonVisible = false;
-		new LGVList(this , "Content" , new System.Action<LGEvent>(ListLoaded));
+		new LGVList(this , "Content" , ListLoaded);
 	}
 
 	override protected void onEnter() {
 		LGApplication.log("<color=green>Enter " + GetType().ToString() + "</color>");
-		eventSign(((LGVNavBarLobby)m_navbar).eventBackTouch , new System.Action<LGEvent>(onEventNavbarBackTouch));
-        eventSign(((LGVNavBarLobby)m_navbar).eventBankTouch , new System.Action<LGEvent>(onEventNavbarBankTouch));
-        eventSign(((LGVNavBarLobby)m_navbar).eventHeaderTouch , new System.Action<LGEvent>(onEventNavbarHeaderTouch));
-        eventSign(((LGVNavBarLobby)m_navbar).eventNotificationAwardTouch , new System.Action<LGEvent>(onEventNavbarNotificationAwardTouch));
-        eventSign(((LGVNavBarLobby)m_navbar).eventNotificationGiftTouch , new System.Action<LGEvent>(onEventNavbarNotificationGiftTouch));
-        eventSign(((LGVNavBarLobby)m_navbar).eventNotificationMailTouch , new System.Action<LGEvent>(onEventNavbarNotificationMailTouch));
-        eventSign(((LGVNavBarLobby)m_navbar).eventOptionsTouch , new System.Action<LGEvent>(onEventNavbarOptionsTouch));
+		eventSign(((LGVNavBarLobby)m_navbar).eventBackTouch , onEventNavbarBackTouch);
+        eventSign(((LGVNavBarLobby)m_navbar).eventBankTouch , onEventNavbarBankTouch);
+        eventSign(((LGVNavBarLobby)m_navbar).eventHeaderTouch , onEventNavbarHeaderTouch);
+        eventSign(((LGVNavBarLobby)m_navbar).eventNotificationAwardTouch , onEventNavbarNotificationAwardTouch);
+        eventSign(((LGVNavBarLobby)m_navbar).eventNotificationGiftTouch , onEventNavbarNotificationGiftTouch);
+        eventSign(((LGVNavBarLobby)m_navbar).eventNotificationMailTouch , onEventNavbarNotificationMailTouch);
+        eventSign(((LGVNavBarLobby)m_navbar).eventOptionsTouch , onEventNavbarOptionsTouch);
 	}
 
     override protected void onLeave() {
