@@ -44,11 +44,11 @@ public class LGSHelp : LGNavigatorScene
 
 	protected void ListLoaded(LGEvent e) {
 		UIScrollView view = this.find<UIScrollView>();
-		GameObject reg = Resources.Load(LGApplication.getPathToPrefab("LGVRulesText")) as GameObject;
-		GameObject line = NGUITools.AddChild(view.gameObject , reg);
-		UIWidget lineWaid = line.GetComponent<UIWidget>();
+		GameObject prefab = Resources.Load(LGApplication.getPathToPrefab("LGVRulesText")) as GameObject;
+		GameObject line = NGUITools.AddChild(view.gameObject , prefab);
+		UIWidget lineWidget = line.GetComponent<UIWidget>();
 		UILabel lineText = line.GetComponent<UILabel>();
-		lineWaid.width = m_body.width;
+		lineWidget.width = m_body.width;
 		lineText.text = localizable("help.text" , string.Empty);
 		view.ResetPosition();
         view.disableDragIfFits = true;
