@@ -82,9 +82,7 @@ public void nextwindow()
 			return;
 
 		
-		float				t			= Mathf.Lerp(  w.alpha, 0.0f, Mathf.Min( Time.deltaTime, 0.016f ) * 5 );
-
-		w.alpha = t;
+		w.alpha = Mathf.Lerp(  w.alpha, 0.0f, Mathf.Min( Time.deltaTime, 0.016f ) * 5 );
 
 		if (w.alpha < 0.02 && m_sceneNotFinished) // Дожидается Геймцентра
 		{
