@@ -94,13 +94,13 @@ public class LGSGame : LGNavigatorScene {
 	}
 	public void onTableCreater(object o) {
 		LGEvent e = (LGEvent)o;
-		LGSessionRequest a = (LGSessionRequest)e.m_data;
-		if (a.isError()) {
+		LGSessionRequest response = (LGSessionRequest)e.m_data;
+		if (response.isError()) {
 			m_navigator.scenePopToAndPush(new string[] {"LGSQuick"} , "LGSError" , localizable("errors.error20002" , "Error"));
 			return;
 		}
-		LGData re = a.msg().node("table");
-		LGSGame.table.m_id = re.attrInt("id");
+		LGData tableData = response.msg().node("table");
+		LGSGame.table.m_id = tableData.attrInt("id");
 		bool canLoad = m_adapter.createGame(LGSGame.table , this);
 		if (canLoad == false) {
 		}
@@ -127,9 +127,9 @@ public class LGSGame : LGNavigatorScene {
 	}
 	public void onTableJoin(object o) {
 		LGEvent e = (LGEvent)o;
-		LGSessionRequest a = (LGSessionRequest)e.m_data;
-        Debug.LogWarning("<color=#00ffff>onTableJoin 2 " + e.isError().ToString() + " | " + a.cmd().ToString() + " | " + a.msg().ToString() + "</color>");
-		if (a.isError() || a.msg().isError() || a.msg().node(0).isName("error")) {
+		LGSessionRequest response = (LGSessionRequest)e.m_data;
+        Debug.LogWarning("<color=#00ffff>onTableJoin 2 " + e.isError().ToString() + " | " + response.cmd().ToString() + " | " + response.msg().ToString() + "</color>");
+		if (response.isError() || response.msg().isError() || response.msg().node(0).isName("error")) {
             Debug.LogWarning("<color=#00ffff>onTableJoin 2</color>");
 
             string[] names = {"LGSTablePassword","LGSQuick"};
