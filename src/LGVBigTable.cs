@@ -164,10 +164,10 @@ public class LGVBigTable : LGVObject
 		return "TL"; 
 	}
 
-	protected LGVUser addUserView(UIWidget parent, string o)
+	protected LGVUser addUserView(UIWidget parent, string placeNameEnd)
 	{
 		// The suffix picks the prefab variant, for example "User/LGVUserInTableBR".
-		GameObject go = Resources.Load(LGApplication.getPathToPrefab("User/LGVUserInTable" + o)) as GameObject;
+		GameObject go = Resources.Load(LGApplication.getPathToPrefab("User/LGVUserInTable" + placeNameEnd)) as GameObject;
 		GameObject result = NGUITools.AddChild(parent.gameObject, go);
 		LGVUser controll = result.GetComponent<LGVUser>();
 		UIWidget widget = result.GetComponent<UIWidget>();
