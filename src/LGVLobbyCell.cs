@@ -19,12 +19,12 @@ public class LGVLobbyCell : LGVListSelectableCell {
     }
 
     public void setTitle(string title) {
-        UILabel[] c = this.gameObject.GetComponentsInChildren<UILabel>(true);
-        for (int i = 0; i < c.Length; ++i)
+        UILabel[] labels = this.gameObject.GetComponentsInChildren<UILabel>(true);
+        for (int i = 0; i < labels.Length; ++i)
         {
-            if (c[i].name == "GameName")
+            if (labels[i].name == "GameName")
             {
-                c[i].text = title;
+                labels[i].text = title;
                 break;
             }
         }
