@@ -14,9 +14,9 @@ public class LGVRoomTableCell : SELSALIO.Views.UI.LGVCollectionCell
     //но предпочтительней создавать объекты через этот метод
     public static LGVRoomTableCell create(LGVList owner)
     {
-        LGVListCellHelper cell = LGVListCell.load(owner, "LGVRoomTableCell");
-        LGVRoomTableCell c = cell.gameObject.GetComponent<LGVRoomTableCell>();
-        c.create(cell);
+        LGVListCellHelper helper = LGVListCell.load(owner, "LGVRoomTableCell");
+        LGVRoomTableCell c = helper.gameObject.GetComponent<LGVRoomTableCell>();
+        c.create(helper);
 
         // Labels are found by object name, inactive ones included; the prefab needs both GameName
         // and UserCount, since updateCell writes to both.
