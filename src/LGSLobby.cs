@@ -258,8 +258,7 @@ public class LGSLobby : LGNavigatorScene {
 
     protected LGVCategoryCollectionCell createCategoryCollectionMiniCell(UIWidget parent)
     {
-        LGVCategoryCollectionCell c = LGVCategoryCollectionCell.categoryCollectionCell(parent);
-        return c;
+        return LGVCategoryCollectionCell.categoryCollectionCell(parent);
     }
 
     protected override void onCreate() {
