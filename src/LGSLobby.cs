@@ -283,63 +283,63 @@ public class LGSLobby : LGNavigatorScene {
         if (bigSize)
         {
 
-            UIWidget cellFAN = NGUITools.AddWidget< UIWidget>(m_body.gameObject);
-            UIWidget cellChat = NGUITools.AddWidget<UIWidget>(m_body.gameObject);
-            UIWidget cellDur1 = NGUITools.AddWidget<UIWidget>(m_body.gameObject);
-            UIWidget cellDur2 = NGUITools.AddWidget<UIWidget>(m_body.gameObject);
+            UIWidget cellChat = NGUITools.AddWidget< UIWidget>(m_body.gameObject);
+            UIWidget cellBalance = NGUITools.AddWidget<UIWidget>(m_body.gameObject);
+            UIWidget cellNardid = NGUITools.AddWidget<UIWidget>(m_body.gameObject);
+            UIWidget cellUser = NGUITools.AddWidget<UIWidget>(m_body.gameObject);
             UIWidget cellContact = NGUITools.AddWidget<UIWidget>(m_body.gameObject);
-            LGVCategoryCollectionCell cChat = createCategoryCollectionCell(cellFAN);
-            LGVCategoryCollectionCell cDur1 = createCategoryCollectionCell(cellChat);
-            LGVCategoryCollectionCell cDur2 = createCategoryCollectionCell(cellDur1);
-            LGVCategoryCollectionCell cUser = createCategoryCollectionCell(cellDur2);
+            LGVCategoryCollectionCell cChat = createCategoryCollectionCell(cellChat);
+            LGVCategoryCollectionCell cBalance = createCategoryCollectionCell(cellBalance);
+            LGVCategoryCollectionCell cNardid = createCategoryCollectionCell(cellNardid);
+            LGVCategoryCollectionCell cUser = createCategoryCollectionCell(cellUser);
             LGVCategoryCollectionCell cContact = createCategoryCollectionCell(cellContact);
 
-            cellFAN.height = cChat.GetComponent<UIWidget>().height;
-            cellChat.height = cDur1.GetComponent<UIWidget>().height;
-            cellDur1.height = cDur2.GetComponent<UIWidget>().height;
-            cellDur2.height = cUser.GetComponent<UIWidget>().height;
+            cellChat.height = cChat.GetComponent<UIWidget>().height;
+            cellBalance.height = cBalance.GetComponent<UIWidget>().height;
+            cellNardid.height = cNardid.GetComponent<UIWidget>().height;
+            cellUser.height = cUser.GetComponent<UIWidget>().height;
             cellContact.height = cContact.GetComponent<UIWidget>().height;
 
-            cellFAN.gameObject.AddComponent<LGVObject>();
             cellChat.gameObject.AddComponent<LGVObject>();
-            cellDur1.gameObject.AddComponent<LGVObject>();
-            cellDur2.gameObject.AddComponent<LGVObject>();
+            cellBalance.gameObject.AddComponent<LGVObject>();
+            cellNardid.gameObject.AddComponent<LGVObject>();
+            cellUser.gameObject.AddComponent<LGVObject>();
             cellContact.gameObject.AddComponent<LGVObject>();
 
-            int dd = (m_body.height - (cellFAN.height * 5)) / 8;
-            int dh = dd + cellFAN.height;
+            int dd = (m_body.height - (cellChat.height * 5)) / 8;
+            int dh = dd + cellChat.height;
 
-            cellFAN.transform.localPosition = new Vector3(0, 0, 0);
-            cellChat.transform.localPosition = new Vector3(0, dh * 2, 0);
-            cellDur1.transform.localPosition = new Vector3(0, dh, 0);
-            cellDur2.transform.localPosition = new Vector3(0, (-dh * 2), 0);
+            cellChat.transform.localPosition = new Vector3(0, 0, 0);
+            cellBalance.transform.localPosition = new Vector3(0, dh * 2, 0);
+            cellNardid.transform.localPosition = new Vector3(0, dh, 0);
+            cellUser.transform.localPosition = new Vector3(0, (-dh * 2), 0);
             cellContact.transform.localPosition = new Vector3(0, (-dh), 0);
 
             cChat.setCount("0");
-            cDur1.displayIconInfo(false);
-            cDur2.setCount("0");
+            cBalance.displayIconInfo(false);
+            cNardid.setCount("0");
             cUser.displayIconInfo(false);
             cContact.setCount("0");
 
             cChat.gameObject.name = "chat.1";
-            cDur2.gameObject.name = "nardid.1";
+            cNardid.gameObject.name = "nardid.1";
             cContact.gameObject.name = "contact.1";
 
             cChat.setName(localizable("lobby.Chat", "Chat"));
-            cDur1.setName(localizable("lobby.Balance", "Balance Top Up"));
-            cDur2.setName(localizable("games.nardid", "Long backgammon"));
+            cBalance.setName(localizable("lobby.Balance", "Balance Top Up"));
+            cNardid.setName(localizable("games.nardid", "Long backgammon"));
             cUser.setName(localizable("lobby.UserFind", "Find User"));
             cContact.setName(localizable("lobby.Contacts", "Contacts"));
 
             cChat.setSprite("ui_icon_category_5");
-            cDur1.setSprite("ui_icon_category_2");
-            cDur2.setSprite("ui_icon_category_16");
+            cBalance.setSprite("ui_icon_category_2");
+            cNardid.setSprite("ui_icon_category_16");
             cUser.setSprite("ui_icon_category_3");
             cContact.setSprite("ui_icon_category_4");
 
             cChat.setDelegate(onChatTouch);
-            cDur1.setDelegate(onBankTouch);
-            cDur2.setDelegate(onNardidTouch);
+            cBalance.setDelegate(onBankTouch);
+            cNardid.setDelegate(onNardidTouch);
             cUser.setDelegate(onUserFindTouch);
             cContact.setDelegate(onContactsTouch);
         }
