@@ -116,11 +116,11 @@ public class LGVDurakConvention : LGVGameConvention
     }
   }
 
-  public void onPlacesChange(string value, string num)
+  public void onPlacesChange(string value, string key)
   {
     find<LGVObject>("PlaceCount").find<UILabel>("Label").text = value;
-    m_placesSelected = num;
-    m_model.m_placeCount = LGCommon.stringToInt (num);
+    m_placesSelected = key;
+    m_model.m_placeCount = LGCommon.stringToInt (key);
     if ((((m_model as LGMDurakConvention).m_deck == 2) && m_model.m_placeCount > 4) ||
         (((m_model as LGMDurakConvention).m_deck == 3) && m_model.m_placeCount < 4)
     )
@@ -149,11 +149,11 @@ public class LGVDurakConvention : LGVGameConvention
     picker.selectedItem = m_placesSelected;
   }
 
-  public void onBetChange(string value, string num)
+  public void onBetChange(string value, string key)
   {
     find<LGVObject>("Bet").find<UILabel>("Label").text = value;
-    m_betSelected = num;
-    m_model.m_bet = LGCommon.stringToInt (num) * 100;
+    m_betSelected = key;
+    m_model.m_bet = LGCommon.stringToInt (key) * 100;
     m_model.m_chipPrice = m_model.m_bet;
     if (m_model.m_bet > LGApplication.app().session().balance())
     {
@@ -184,20 +184,20 @@ public class LGVDurakConvention : LGVGameConvention
     picker.selectedItem = m_betSelected;
   }
 
-  public void onTimeChange(string value, string num)
+  public void onTimeChange(string value, string key)
   {
-    m_timeSelected = num;
-    if (num == "Normal")
+    m_timeSelected = key;
+    if (key == "Normal")
     {
       m_model.m_timeTurn = 100;
       m_model.m_timeGame = 300;
     }
-    else if (num == "Blitz")
+    else if (key == "Blitz")
     {
       m_model.m_timeTurn = 60;
       m_model.m_timeGame = 180;
     }
-    else if (num == "Superblitz")
+    else if (key == "Superblitz")
     {
       m_model.m_timeTurn = 20;
       m_model.m_timeGame = 60;
@@ -214,11 +214,11 @@ public class LGVDurakConvention : LGVGameConvention
   {
   }
 
-  public void onGameTypeChange(string value, string num)
+  public void onGameTypeChange(string value, string key)
   {
     find<LGVObject>("GameType").find<UILabel>("Label").text = value;
-    m_gameTypeSelected = num;
-    (m_model as LGMDurakConvention).m_deck = LGCommon.stringToInt (num);
+    m_gameTypeSelected = key;
+    (m_model as LGMDurakConvention).m_deck = LGCommon.stringToInt (key);
   }
 
   public void onGameTypeTouch()
@@ -239,22 +239,22 @@ public class LGVDurakConvention : LGVGameConvention
     picker.selectedItem = m_gameTypeSelected;
   }
 
-  public void onPriorityChange(string value, string num)
+  public void onPriorityChange(string value, string key)
   {
     // end turn priority
     find<LGVObject>("Priority").find<UILabel>("Label").text = value;
-    m_prioritySelected = num;
+    m_prioritySelected = key;
   }
 
   public void onPriorityTouch()
   {
   }
 
-  public void onNeighboursChange(string value, string num)
+  public void onNeighboursChange(string value, string key)
   {
     // add cards from neighbours
     find<LGVObject>("Neighbours").find<UILabel>("Label").text = value;
-    m_neighboursSelected = num;
+    m_neighboursSelected = key;
   }
 
   public void onNeighboursTouch()

@@ -52,10 +52,10 @@ public class LGVNardidConvention : SELSALIO.Game.Nardi.Convention.LGVNardiConven
 			dragScrollView.scrollView = parentScrollview;
 		}
 	}
-	public void onBetChange(string value,string num) {
+	public void onBetChange(string value,string key) {
 		this.find<LGVObject>("Bet").find<UILabel>("Label").text = value;
-		m_betSelected = num;
-		m_model.m_bet=SELSALIO.Common.LGCommon.stringToInt(num)*100;
+		m_betSelected = key;
+		m_model.m_bet=SELSALIO.Common.LGCommon.stringToInt(key)*100;
 		m_model.m_chipPrice = m_model.m_bet;
 		if( ( m_model.m_bet + ( ( ((SELSALIO.Game.Nardi.Convention.LGMNardiConvention)m_model).m_mars )?(m_model.m_bet):0 )) > SELSALIO.Common.LGApplication.app().session().balance() )
 			this.find<UIButton>("Create").isEnabled = false;
@@ -79,15 +79,15 @@ public class LGVNardidConvention : SELSALIO.Game.Nardi.Convention.LGVNardiConven
 		picker.selectedItem = m_betSelected;
 		
 	}
-	public void onTimeChange(string value,string num) {
-		m_timeSelected = num;
-		if(num=="Normal") {
+	public void onTimeChange(string value,string key) {
+		m_timeSelected = key;
+		if(key=="Normal") {
 			m_model.m_timeTurn=100;
 			m_model.m_timeGame= 300;
-		} else if(num=="Blitz")	{
+		} else if(key=="Blitz")	{
 			m_model.m_timeTurn= 60;
 			m_model.m_timeGame= 180;
-		} else if(num=="Superblitz") {
+		} else if(key=="Superblitz") {
 			m_model.m_timeTurn= 20;
 			m_model.m_timeGame=  60;
 		}
@@ -127,10 +127,10 @@ public class LGVNardidConvention : SELSALIO.Game.Nardi.Convention.LGVNardiConven
 		picker.selectedItem = m_timeSelected;
 		
 	}
-	public void onVyborCvetaChange(string value,string num) {
+	public void onVyborCvetaChange(string value,string key) {
 		this.find<LGVObject>("VyborCveta").find<UILabel>("Label").text = value;
-		m_colorSelected = num;
-		(m_model as SELSALIO.Game.Nardi.Convention.LGMNardiConvention).m_color=SELSALIO.Common.LGCommon.stringToInt(num);
+		m_colorSelected = key;
+		(m_model as SELSALIO.Game.Nardi.Convention.LGMNardiConvention).m_color=SELSALIO.Common.LGCommon.stringToInt(key);
 	}
 	public void onVyborCvetaTouch() {
 		var strings = new Dictionary<string,string>();
