@@ -87,7 +87,7 @@ public class LGVDurakConvention : LGVGameConvention
     }
 
     BoxCollider[] colliders = finds<BoxCollider>();
-    UIScrollView scrollview = (UIScrollView)gameObject.GetComponentInParent<UIScrollView>();
+    UIScrollView scrollview = gameObject.GetComponentInParent<UIScrollView>();
     for (int i=0; i<colliders.Length; ++i)
     {
       UIDragScrollView dscrollview = colliders [i].gameObject.AddComponent<UIDragScrollView>();
