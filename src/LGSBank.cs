@@ -110,9 +110,9 @@ public class LGSBank : LGNavigatorScene
 
 		LGApplication.log("LGSBank OnBankLoad " + (m_buys.Count).ToString());
 
-		for (int i = 0; i < m_list.countInSection (0); i++) // чистка таймеров
+		for (int i = 0; i < m_list.countInSection (sectionFree); i++) // чистка таймеров
 		{
-			LGVBankBuyCell bc = m_list.cellInSectionAt(0, i) as LGVBankBuyCell;
+			LGVBankBuyCell bc = m_list.cellInSectionAt(sectionFree, i) as LGVBankBuyCell;
 			bc.stop();
 		}
 
@@ -122,9 +122,9 @@ public class LGSBank : LGNavigatorScene
 
 		if(m_list.sectionsCount() > 0)
 		{
-			m_list.removeSection(2);
-			m_list.removeSection(1);
-			m_list.removeSection(0);
+			m_list.removeSection(sectionBuy);
+			m_list.removeSection(sectionAction);
+			m_list.removeSection(sectionFree);
 		}
 
 		LGVBankSectionHeader a = LGVBankSectionHeader.create(m_list);
@@ -155,32 +155,32 @@ public class LGSBank : LGNavigatorScene
 		if(cel.m_type == LGVBankBuyCell.LGVBankCellType.LGVBankActionCell
 		   || cel.m_type == LGVBankBuyCell.LGVBankCellType.LGVBankBonusCell)
 		{ //бонусы и акции просто убираем вниз сами
-			m_list.addLastInSection ( cel, 1);
+			m_list.addLastInSection ( cel, sectionAction);
 		}
 		else if (cel.m_type == LGVBankBuyCell.LGVBankCellType.LGVBankSimpleCell)
 		{ //сортируем по суммам
-			for( int i = 0 ; i < m_list.countInSection(2) ; i++)
+			for( int i = 0 ; i < m_list.countInSection(sectionBuy) ; i++)
 			{
-				if (lgmbuy.m_amount < ((LGVBankBuyCell) m_list.cellInSectionAt(2, i)).model().m_amount)
+				if (lgmbuy.m_amount < ((LGVBankBuyCell) m_list.cellInSectionAt(sectionBuy, i)).model().m_amount)
 				{
-					m_list.addInSection( cel , 2, i);
+					m_list.addInSection( cel , sectionBuy, i);
 					return true;
 				}
 			}
-			m_list.addLastInSection ( cel, 2);
+			m_list.addLastInSection ( cel, sectionBuy);
 
 		}
 		else if (lgmbuy.m_amount == 2500 && m_list.count() > 1)
 		{ // только если акций нет
-			m_list.addInSection( cel , 0, 1); 
+			m_list.addInSection( cel , sectionFree, 1); 
 		}
 		else if (lgmbuy.m_amount == 5000)
 		{
-			m_list.addFirstInSection( cel , 0);
+			m_list.addFirstInSection( cel , sectionFree);
 		}
 		else
 		{ //тупо ставим в конец
-			m_list.addLastInSection ( cel, 0);
+			m_list.addLastInSection ( cel, sectionFree);
 		}
 
 		return true;
@@ -262,14 +262,14 @@ public class LGSBank : LGNavigatorScene
 		LGApplication.log("<color=green>Leave " + this.GetType().ToString() + "</color>");
 
 		LGApplication.app().manager().eventUnsignAll(this);
-		for (int i = 0; i < m_list.countInSection (0); i++) // чистка таймеров
-			((LGVBankBuyCell) m_list.cellInSectionAt(0, i)).stop();
+		for (int i = 0; i < m_list.countInSection (sectionFree); i++) // чистка таймеров
+			((LGVBankBuyCell) m_list.cellInSectionAt(sectionFree, i)).stop();
 		
 		if(m_list.sectionsCount() > 0)
 		{
-			m_list.removeSection(2);
-			m_list.removeSection(1);
-			m_list.removeSection(0);
+			m_list.removeSection(sectionBuy);
+			m_list.removeSection(sectionAction);
+			m_list.removeSection(sectionFree);
 		}
 	}
 
