@@ -210,7 +210,7 @@ public class LGSPhoto : LGNavigatorScene
         {
             return;
         }
-        string aURL = LGApplication.app().session().photoUrlDel(((long)m_user.m_photoList[m_currentSelected].m_id).ToString());
+        string aURL = LGApplication.app().session().photoUrlDel(m_user.m_photoList[m_currentSelected].m_id.ToString());
         if (aURL == null || aURL.Length == 0)
         {
             return;
