@@ -89,7 +89,7 @@ public class LGSPhoto : LGNavigatorScene
             iw *= 2;
             ih *= 2;
             
-            Texture2D texture2 = new Texture2D(iw, ih);
+            Texture2D scaled = new Texture2D(iw, ih);
             Color[] pixels = new Color[iw * ih];
             int copyIndex = 0;
             float toW = 1.0f / iw;
@@ -103,8 +103,8 @@ public class LGSPhoto : LGNavigatorScene
                     copyIndex++;
                 }
             }
-            texture2.SetPixels(pixels);
-            texture2.Apply();
+            scaled.SetPixels(pixels);
+            scaled.Apply();
 
             string aURL;
 
@@ -116,7 +116,7 @@ public class LGSPhoto : LGNavigatorScene
             }
 
             LGImage aImage = LGImage.imageEmpty();
-            aImage.imageSet(texture2);
+            aImage.imageSet(scaled);
             LGApplication.app().modalmanager().modalWaitShow("wait.Waiting");
 
             LGMUserPhoto aPhoto = LGMUserPhoto.lgPhoto(aImage.m_id);
