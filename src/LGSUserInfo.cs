@@ -73,11 +73,11 @@ public class LGSUserInfo : SELSALIO.Common.Navigator.LGNavigatorScene
         // Puts the scroll view's panel one depth above the scene's panel so the content draws over
         // it.
         this.find<UIScrollView>().GetComponent<UIPanel>().depth = this.GetComponent<UIPanel>().depth+1;
-        GameObject giftPrefab = Resources.Load(LGApplication.getPathToPrefab("LGVUserInfo")) as GameObject;
-        GameObject giftObject = NGUITools.AddChild(this.find<UIScrollView>().gameObject, giftPrefab);
-        UIWidget giftWidget = giftObject.GetComponent<UIWidget>();
-        m_content = giftObject.GetComponent<LGVUserInfo>();
-        giftWidget.width = m_body.width;
+        GameObject prefab = Resources.Load(LGApplication.getPathToPrefab("LGVUserInfo")) as GameObject;
+        GameObject content = NGUITools.AddChild(this.find<UIScrollView>().gameObject, prefab);
+        UIWidget widget = content.GetComponent<UIWidget>();
+        m_content = content.GetComponent<LGVUserInfo>();
+        widget.width = m_body.width;
         this.find<UIScrollView>().ResetPosition();
         // The user is set after the view is attached, and may be null if the context is not an
         // LGMUser.
