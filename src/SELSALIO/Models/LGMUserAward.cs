@@ -95,8 +95,7 @@ namespace SELSALIO.Models
 
 		protected static LGMUserAward award( ) //по умолчанию
 		{
-			LGMUserAward award = new LGMUserAward();
-			return award;
+			return new LGMUserAward();
 		}
 
 		protected static LGMUserAward award( int aid ) // для подарка при активации
@@ -125,8 +124,7 @@ namespace SELSALIO.Models
 			a.m_price				= award.attrInt( "price" );
 			a.m_info				= LGCommon.urlDecode( award.attrStr( "info" ) );
 
-			LGMAward prize			= LGMAward.award( award.attrInt( "award_id" ) );
-			a.m_award				= prize;
+			a.m_award				= LGMAward.award( award.attrInt( "award_id" ) );
 
 			return a;
 		}
