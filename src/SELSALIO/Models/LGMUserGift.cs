@@ -123,8 +123,7 @@ namespace SELSALIO.Models
 			g.m_price				= gift.attrInt( "price" );
 			g.m_info				= LGCommon.urlDecode( gift.attrStr( "info" ) );
 
-			LGMGift gm			= LGMGift.gift( gift.attrInt( "gift_id" ) );
-			g.m_gift				= gm;
+			g.m_gift				= LGMGift.gift( gift.attrInt( "gift_id" ) );
 
 			return g;
 		}
