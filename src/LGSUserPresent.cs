@@ -41,10 +41,10 @@ public class LGSUserPresent : SELSALIO.Common.Navigator.LGNavigatorScene
 		}
 	}
 
-    public void onPriceChange(String value, String num)
+    public void onPriceChange(String value, String key)
     {
         m_presentPeriod.text = value;
-        m_presentPeriodSelected = num;
+        m_presentPeriodSelected = key;
     }
 
     public void onPriceTouch()
