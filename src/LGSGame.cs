@@ -90,7 +90,7 @@ public class LGSGame : LGNavigatorScene {
 		m_send.attrAdd("table.handle" , LGSGame.table.m_handle);
 		string version = LGGames.versionForGameWithName(LGSGame.table.m_handle);
 		m_send.attrAdd("table.version" , version);
-		LGApplication.app().session().sendServer("/lobby/table_create" , m_send , this , new System.Action<LGEvent>(onTableCreater));
+		LGApplication.app().session().sendServer("/lobby/table_create" , m_send , this , onTableCreater);
 	}
 	public void onTableCreater(object o) {
 		LGEvent e = (LGEvent)o;
@@ -123,7 +123,7 @@ public class LGSGame : LGNavigatorScene {
 		}
 		string version = LGGames.versionForGameWithName(LGSGame.table.m_handle);
 		m_send.attrAdd("table.version" , version);
-		LGApplication.app().session().sendServer("/lobby/table_join" , m_send , this , new System.Action<LGEvent>(onTableJoin));
+		LGApplication.app().session().sendServer("/lobby/table_join" , m_send , this , onTableJoin);
 	}
 	public void onTableJoin(object o) {
 		LGEvent e = (LGEvent)o;
@@ -218,7 +218,7 @@ public class LGSGame : LGNavigatorScene {
 			m_adapter = LGAdapterCreator.adapter(LGSGame.table.m_handle);
 		}
 
-		LGApplication.app().manager().eventSign(this , "/lobby/table_drop" , new System.Action<LGEvent>(onDrop));
+		LGApplication.app().manager().eventSign(this , "/lobby/table_drop" , onDrop);
 
 		m_isLeave = false;
 		if (m_adapter.isCreated()) {
@@ -241,26 +241,26 @@ public class LGSGame : LGNavigatorScene {
 			}
 		}
 
-		eventSign(((LGVNavBarLobby)m_navbar).eventBackTouch , new System.Action<LGEvent>(onEventNavbarBackTouch));
-		eventSign(((LGVNavBarLobby)m_navbar).eventBankTouch , new System.Action<LGEvent>(onEventNavbarBankTouch));
-		eventSign(((LGVNavBarLobby)m_navbar).eventHeaderTouch , new System.Action<LGEvent>(onEventNavbarHeaderTouch));
-		eventSign(((LGVNavBarLobby)m_navbar).eventNotificationAwardTouch , new System.Action<LGEvent>(onEventNavbarNotificationAwardTouch));
-		eventSign(((LGVNavBarLobby)m_navbar).eventNotificationGiftTouch , new System.Action<LGEvent>(onEventNavbarNotificationGiftTouch));
-		eventSign(((LGVNavBarLobby)m_navbar).eventNotificationMailTouch , new System.Action<LGEvent>(onEventNavbarNotificationMailTouch));
-		eventSign(((LGVNavBarLobby)m_navbar).eventOptionsTouch , new System.Action<LGEvent>(onEventNavbarOptionsTouch));
+		eventSign(((LGVNavBarLobby)m_navbar).eventBackTouch , onEventNavbarBackTouch);
+		eventSign(((LGVNavBarLobby)m_navbar).eventBankTouch , onEventNavbarBankTouch);
+		eventSign(((LGVNavBarLobby)m_navbar).eventHeaderTouch , onEventNavbarHeaderTouch);
+		eventSign(((LGVNavBarLobby)m_navbar).eventNotificationAwardTouch , onEventNavbarNotificationAwardTouch);
+		eventSign(((LGVNavBarLobby)m_navbar).eventNotificationGiftTouch , onEventNavbarNotificationGiftTouch);
+		eventSign(((LGVNavBarLobby)m_navbar).eventNotificationMailTouch , onEventNavbarNotificationMailTouch);
+		eventSign(((LGVNavBarLobby)m_navbar).eventOptionsTouch , onEventNavbarOptionsTouch);
         
-		eventSign(((LGVToolBarLobby)m_toolbar).eventHelpTouch , new System.Action<LGEvent>(onEventHelpTouch));
-		eventSign(((LGVToolBarLobby)m_toolbar).eventProfileTouch , new System.Action<LGEvent>(onEventProfileTouch));
-		eventSign(((LGVToolBarLobby)m_toolbar).eventBankTouch , new System.Action<LGEvent>(onEventBankTouch));
+		eventSign(((LGVToolBarLobby)m_toolbar).eventHelpTouch , onEventHelpTouch);
+		eventSign(((LGVToolBarLobby)m_toolbar).eventProfileTouch , onEventProfileTouch);
+		eventSign(((LGVToolBarLobby)m_toolbar).eventBankTouch , onEventBankTouch);
     }
     public void navbarLobbyOff() {
-        eventUnsign(((LGVNavBarLobby)m_navbar).eventBackTouch , new System.Action<LGEvent>(onEventNavbarBackTouch));
-        eventUnsign(((LGVNavBarLobby)m_navbar).eventBankTouch , new System.Action<LGEvent>(onEventNavbarBankTouch));
-        eventUnsign(((LGVNavBarLobby)m_navbar).eventHeaderTouch , new System.Action<LGEvent>(onEventNavbarHeaderTouch));
-        eventUnsign(((LGVNavBarLobby)m_navbar).eventNotificationAwardTouch , new System.Action<LGEvent>(onEventNavbarNotificationAwardTouch));
-        eventUnsign(((LGVNavBarLobby)m_navbar).eventNotificationGiftTouch , new System.Action<LGEvent>(onEventNavbarNotificationGiftTouch));
-        eventUnsign(((LGVNavBarLobby)m_navbar).eventNotificationMailTouch , new System.Action<LGEvent>(onEventNavbarNotificationMailTouch));
-        eventUnsign(((LGVNavBarLobby)m_navbar).eventOptionsTouch , new System.Action<LGEvent>(onEventNavbarOptionsTouch));
+        eventUnsign(((LGVNavBarLobby)m_navbar).eventBackTouch , onEventNavbarBackTouch);
+        eventUnsign(((LGVNavBarLobby)m_navbar).eventBankTouch , onEventNavbarBankTouch);
+        eventUnsign(((LGVNavBarLobby)m_navbar).eventHeaderTouch , onEventNavbarHeaderTouch);
+        eventUnsign(((LGVNavBarLobby)m_navbar).eventNotificationAwardTouch , onEventNavbarNotificationAwardTouch);
+        eventUnsign(((LGVNavBarLobby)m_navbar).eventNotificationGiftTouch , onEventNavbarNotificationGiftTouch);
+        eventUnsign(((LGVNavBarLobby)m_navbar).eventNotificationMailTouch , onEventNavbarNotificationMailTouch);
+        eventUnsign(((LGVNavBarLobby)m_navbar).eventOptionsTouch , onEventNavbarOptionsTouch);
         NGUITools.Destroy(m_navbar.gameObject);
     }
     override protected void onLeave() {
