@@ -21,8 +21,6 @@ public class LGSGame : LGNavigatorScene {
     public LGVBackground 	m_backload ;
 
 	public override void onChangePosition(float tt) {
-		float f = Mathf.Lerp(m_body.transform.localPosition.x, m_transtox, tt);
-		f = (f == 0) ? f : f;
 		if (m_backload != null && m_backload.moveWithParent) {
 			Vector3 v = m_backload.transform.localPosition;
 			v.x = (m_navbar.transform.localPosition.x);
