@@ -45,13 +45,13 @@ namespace SELSALIO.Game.Common.Convention
     // Загрузка конвента.
     public void loadConvention(LGData data)
     {
-      m_placeCount  = (int)data.attrInt("places");
-      m_chipCount   = (int)data.attrInt("chcn");
-      m_chipPrice   = (int)data.attrInt("chpr");
-      m_bet         = (int)data.attrInt("bet");
-      m_watch       = (bool)data.attrBool("observe");
-      m_timeTurn    = (int)data.attrInt("turntime");
-      m_timeGame    = (int)data.attrInt("roundtime");
+      m_placeCount  = data.attrInt("places");
+      m_chipCount   = data.attrInt("chcn");
+      m_chipPrice   = data.attrInt("chpr");
+      m_bet         = data.attrInt("bet");
+      m_watch       = data.attrBool("observe");
+      m_timeTurn    = data.attrInt("turntime");
+      m_timeGame    = data.attrInt("roundtime");
       m_private     = data.isAttr("key");
       m_password    = m_private?data.attr("key"):string.Empty;
       doLoadConvention(data);
