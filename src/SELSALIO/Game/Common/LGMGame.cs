@@ -47,7 +47,7 @@ namespace SELSALIO.Game.Common
 		public virtual LGMGamePlace placeNew( LGMPlace place ) {
 			LGMGamePlace result;
 			if (place == null) {
-				result = new LGMGamePlace(0, place, (LGMUser)null);
+				result = new LGMGamePlace(0, place, null);
 			}
 			else {
 				result = place.isMyPlace() ? new LGMGamePlaceMy(place.m_id, place, place.m_user) : new LGMGamePlace(place.m_id, place, place.m_user);
