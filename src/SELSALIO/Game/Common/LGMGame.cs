@@ -154,9 +154,9 @@ namespace SELSALIO.Game.Common
 				LGMGamePlace gamePlace = placeNew(place);
 				m_places.Add(gamePlace);
 			}
-			foreach (LGMGamePlace place2 in m_places)
+			foreach (LGMGamePlace place in m_places)
 			{
-				place2.create();
+				place.create();
 			}
 
 			onContext(context);
@@ -209,11 +209,11 @@ namespace SELSALIO.Game.Common
 			}
 			if (m_convention.checkBalance())
 			{
-				foreach (LGMGamePlace place2 in m_places)
+				foreach (LGMGamePlace place in m_places)
 				{
-					if (place2.m_user == null)
+					if (place.m_user == null)
 					{
-						place2.m_state = LGMGamePlace.LGMGamePlaceState.LGMGamePlaceStateEmptyJoin;
+						place.m_state = LGMGamePlace.LGMGamePlaceState.LGMGamePlaceStateEmptyJoin;
 					}
 				}
 			}
@@ -652,9 +652,9 @@ namespace SELSALIO.Game.Common
 		
 		public void turnOfferCancel( bool cancel, LGMGamePlace place )
 		{
-			foreach (LGMGamePlace place2 in m_places)
+			foreach (LGMGamePlace t in m_places)
 			{
-				place2.timerUpdate();
+				t.timerUpdate();
 			}
 		}
 		
