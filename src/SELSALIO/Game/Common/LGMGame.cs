@@ -374,9 +374,7 @@ namespace SELSALIO.Game.Common
 				foreach (int key in order.Keys)
 				{
 					int i = order[key];
-					int k = key;
-					var gameplace = placeById(k);
-					places[i - 1] = gameplace;
+					places[i - 1] = placeById(key);
 				}
 
 				m_places.Clear();
