@@ -68,14 +68,14 @@ namespace SELSALIO.Game
 			foreach (LGMGamePlace p in m_model.m_places)
 			{
 				LGData	u	=	new LGData("user");
-				int _id = 0;
-				if (!m_placesUids.TryGetValue(p, out _id))
+				int uid = 0;
+				if (!m_placesUids.TryGetValue(p, out uid))
 				{
 					u.attrAddInt("id", 0);
 				}
 				else
 				{
-					u.attrAddInt("id", _id);
+					u.attrAddInt("id", uid);
 				}
 				u.attrAddInt("score", p.m_scoreGame);
 				int win = m_model.getWinForPlace(p);
