@@ -47,7 +47,7 @@ namespace SELSALIO.Game.Common
 		public virtual LGMGamePlace placeNew( LGMPlace place ) {
 			LGMGamePlace result;
 			if (place == null) {
-				result = new LGMGamePlace(0, place, (LGMUser)null);
+				result = new LGMGamePlace(0, place, null);
 			}
 			else {
 				result = place.isMyPlace() ? new LGMGamePlaceMy(place.m_id, place, place.m_user) : new LGMGamePlace(place.m_id, place, place.m_user);
@@ -154,9 +154,9 @@ namespace SELSALIO.Game.Common
 				LGMGamePlace gamePlace = placeNew(place);
 				m_places.Add(gamePlace);
 			}
-			foreach (LGMGamePlace place2 in m_places)
+			foreach (LGMGamePlace place in m_places)
 			{
-				place2.create();
+				place.create();
 			}
 
 			onContext(context);
@@ -209,11 +209,11 @@ namespace SELSALIO.Game.Common
 			}
 			if (m_convention.checkBalance())
 			{
-				foreach (LGMGamePlace place2 in m_places)
+				foreach (LGMGamePlace place in m_places)
 				{
-					if (place2.m_user == null)
+					if (place.m_user == null)
 					{
-						place2.m_state = LGMGamePlace.LGMGamePlaceState.LGMGamePlaceStateEmptyJoin;
+						place.m_state = LGMGamePlace.LGMGamePlaceState.LGMGamePlaceStateEmptyJoin;
 					}
 				}
 			}
@@ -374,9 +374,7 @@ namespace SELSALIO.Game.Common
 				foreach (int key in order.Keys)
 				{
 					int i = order[key];
-					int k = key;
-					var gameplace = placeById(k);
-					places[i - 1] = gameplace;
+					places[i - 1] = placeById(key);
 				}
 
 				m_places.Clear();
@@ -652,9 +650,9 @@ namespace SELSALIO.Game.Common
 		
 		public void turnOfferCancel( bool cancel, LGMGamePlace place )
 		{
-			foreach (LGMGamePlace place2 in m_places)
+			foreach (LGMGamePlace t in m_places)
 			{
-				place2.timerUpdate();
+				t.timerUpdate();
 			}
 		}
 		
