@@ -131,7 +131,7 @@ namespace SELSALIO.Game.Common.Place
 
             set
             {
-                if (value != null && (object)value.m_model != (object)this)
+                if (value != null && value.m_model != this)
                 {
                     value.m_model = this;
                 }
