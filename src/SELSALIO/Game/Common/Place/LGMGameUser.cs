@@ -30,7 +30,7 @@ namespace SELSALIO.Game.Common.Place
 
         public void setUser(LGMUser user)
         {
-            if ((object)user != (object)m_user)
+            if (user != m_user)
             {
                 m_user = user;
                 m_id = user.m_id;
