@@ -13,8 +13,7 @@ namespace SELSALIO.Game.Common.Card
     // Create.
 		public static LGMCardTrash trash()
 		{
-			LGMCardTrash trash = new LGMCardTrash();
-			return trash;
+			return new LGMCardTrash();
     }
     public static LGMCardTrash trash(string cards)
     {
