@@ -166,11 +166,11 @@ namespace SELSALIO.Game.Common.Card
         {
           // Select i-th random place.
           int sel = LGCommon.getRnd(0, (m_deck.Count - 1 - i));
-          int num = 0;
+          int passed = 0;
           int j   = 0;
-          while (sel != num || cards[j].m_gap)
+          while (sel != passed || cards[j].m_gap)
           {
-            if (!cards[j].m_gap) num++;
+            if (!cards[j].m_gap) passed++;
             j++;
           }
           orderData.attrAddInt("c" + i, m_deck[j].m_id);
