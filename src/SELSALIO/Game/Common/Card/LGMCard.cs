@@ -65,11 +65,11 @@ public class LGMCard : LGMActiveObject
     g_valuesOrder = string.Empty;
     for (int i = 0; i < aOrder.Length; i++) 
     {
-      string j = aOrder[i];
-      if(j == "J" || j == "j") { aOrder[i] = "11"; }
-      if(j == "Q" || j == "q") { aOrder[i] = "12"; }
-      if(j == "K" || j == "k") { aOrder[i] = "13"; }
-      if(j == "A" || j == "a") { aOrder[i] = "14"; }
+      string value = aOrder[i];
+      if(value == "J" || value == "j") { aOrder[i] = "11"; }
+      if(value == "Q" || value == "q") { aOrder[i] = "12"; }
+      if(value == "K" || value == "k") { aOrder[i] = "13"; }
+      if(value == "A" || value == "a") { aOrder[i] = "14"; }
 		  g_valuesOrder += aOrder[i];
 		  if(i < aOrder.Length - 1) 
 		  { 
