@@ -59,7 +59,7 @@ namespace SELSALIO.Game.Durak
 			LGMGamePlace m;
 
 			if (place == null) {
-				m = new LGMDurakPlace (0, place, (LGMUser)null);
+				m = new LGMDurakPlace (0, place, null);
 			} else if (place.isMyPlace ()) {
 				m = new LGMDurakPlace (place.m_id, place, place.m_user);
 			} else {
