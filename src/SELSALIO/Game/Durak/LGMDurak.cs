@@ -892,11 +892,11 @@ namespace SELSALIO.Game.Durak
 				return false;
 			}
 
-			LGMGamePlace placity = placeAt (place);
+			LGMGamePlace passedPlace = placeAt (place);
 
-			placity.m_state = LGMGamePlace.LGMGamePlaceState.LGMGamePlaceStateLight;
-			placity.m_light = LGMGamePlace.LGMGamePlaceLight.LGMGamePlaceLightWhite;
-			placity.m_view.update();
+			passedPlace.m_state = LGMGamePlace.LGMGamePlaceState.LGMGamePlaceStateLight;
+			passedPlace.m_light = LGMGamePlace.LGMGamePlaceLight.LGMGamePlaceLightWhite;
+			passedPlace.m_view.update();
 
 			m_passes++;
 			m_passedPlayers += (1 << (place&31));
