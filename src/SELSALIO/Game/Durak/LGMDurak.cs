@@ -1274,17 +1274,17 @@ namespace SELSALIO.Game.Durak
 			if(m_field.cardCount() == (m_maxPiecesInTurn == m_maxPiecesInFirstTurn ? m_maxPiecesInTurn : m_maxPiecesInThrowin)*2 && m_takes == 1) {
 				return false;
 			}
-			int dirg = 0;
+			int gaps = 0;
 			
 			int ctr;
 			for(ctr = 0; ctr < m_field.cardCount(); ctr++) {
 				if(m_field.cardAt(ctr) == null) {
-					dirg++;
+					gaps++;
 				}
 			}
 			
 			if(m_takes == 0 || m_maxPiecesInThrowin == m_maxPiecesInTurn) {
-				if((placeAt(m_next) as LGMDurakPlace).m_hand.cardCount() <= dirg) {
+				if((placeAt(m_next) as LGMDurakPlace).m_hand.cardCount() <= gaps) {
 					return false;
 				}
 			}
