@@ -1464,25 +1464,25 @@ namespace SELSALIO.Game.Durak
 
 		private bool checkBeat()
 		{
-			int[] suitFances = new int[4]{0, 0, 0, 0};
-			int[] indexFances = new int[4]{0, 0, 0, 0};
+			int[] suitOrder = new int[4]{0, 0, 0, 0};
+			int[] weights = new int[4]{0, 0, 0, 0};
 			
 			switch(m_kozyrsuite) {
 			case LGCardSuit.LGCardSuitSpades:
-				suitFances = new int[4]{3, 2, 4, 1};
+				suitOrder = new int[4]{3, 2, 4, 1};
 				break;
 			case LGCardSuit.LGCardSuitDiamonds:
-				suitFances = new int[4]{2, 4, 1, 3};
+				suitOrder = new int[4]{2, 4, 1, 3};
 				break;
 			case LGCardSuit.LGCardSuitClubs:
-				suitFances = new int[4]{4, 1, 3, 2};
+				suitOrder = new int[4]{4, 1, 3, 2};
 				break;
 			case LGCardSuit.LGCardSuitHearts:
-				suitFances = new int[4]{1, 3, 2, 4};
+				suitOrder = new int[4]{1, 3, 2, 4};
 				break;
 			}
 			for(int ctr = 0; ctr < 4; ctr++) {
-				indexFances[suitFances[ctr] - 1] = ctr;
+				weights[suitOrder[ctr] - 1] = ctr;
 			}
 			List<LGMCard> beaten = new List<LGMCard>();
 			List<int> fieldIndex = new List<int>();
@@ -1500,7 +1500,7 @@ namespace SELSALIO.Game.Durak
 			do {
 				cont = false;
 				for(int ctr = 0; ctr < beaten.Count - 1; ctr++) {
-					if(LGMCardHand.compare(beaten[ctr], beaten[ctr + 1], indexFances, (int)m_kozyrsuite)) {
+					if(LGMCardHand.compare(beaten[ctr], beaten[ctr + 1], weights, (int)m_kozyrsuite)) {
 						LGMCard oldCard = beaten[ctr];
 						beaten.RemoveAt(ctr);
 						beaten.Insert(ctr + 1, oldCard);
