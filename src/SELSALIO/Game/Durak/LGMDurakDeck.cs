@@ -12,15 +12,15 @@ namespace SELSALIO.Game.Durak
         {
             int v, c;
             LGMCard card = null;
-            LGMCardDeck moder = LGMCardDeck.deck(m_deck.Count);
-            moder.fillFromNode(data);
+            LGMCardDeck shuffled = LGMCardDeck.deck(m_deck.Count);
+            shuffled.fillFromNode(data);
             LGMCardHand[] hands = new LGMCardHand[4];
             for (c = 0; c<4; c++)
             {
                 hands[c] = new LGMCardHand();
                 for (v=0; v<6; v++)
                 {
-                    card = moder.cardAt(moder.cardCount() - 1);
+                    card = shuffled.cardAt(shuffled.cardCount() - 1);
                     card.move(hands[c]);
                 }
             }
