@@ -122,8 +122,7 @@ namespace SELSALIO.Game.Durak
         //------------------------------------
         protected sealed override LGMGameContext onContextReceive(LGData data)
         {
-            var context = new LGMGameContext();
-            return context;
+            return new LGMGameContext();
         }
 
         //------------------------------------
