@@ -59,7 +59,7 @@ namespace SELSALIO.Game.Durak
 			LGMGamePlace m;
 
 			if (place == null) {
-				m = new LGMDurakPlace (0, place, (LGMUser)null);
+				m = new LGMDurakPlace (0, place, null);
 			} else if (place.isMyPlace ()) {
 				m = new LGMDurakPlace (place.m_id, place, place.m_user);
 			} else {
@@ -892,11 +892,11 @@ namespace SELSALIO.Game.Durak
 				return false;
 			}
 
-			LGMGamePlace placity = placeAt (place);
+			LGMGamePlace passedPlace = placeAt (place);
 
-			placity.m_state = LGMGamePlace.LGMGamePlaceState.LGMGamePlaceStateLight;
-			placity.m_light = LGMGamePlace.LGMGamePlaceLight.LGMGamePlaceLightWhite;
-			placity.m_view.update();
+			passedPlace.m_state = LGMGamePlace.LGMGamePlaceState.LGMGamePlaceStateLight;
+			passedPlace.m_light = LGMGamePlace.LGMGamePlaceLight.LGMGamePlaceLightWhite;
+			passedPlace.m_view.update();
 
 			m_passes++;
 			m_passedPlayers += (1 << (place&31));
@@ -1274,17 +1274,17 @@ namespace SELSALIO.Game.Durak
 			if(m_field.cardCount() == (m_maxPiecesInTurn == m_maxPiecesInFirstTurn ? m_maxPiecesInTurn : m_maxPiecesInThrowin)*2 && m_takes == 1) {
 				return false;
 			}
-			int dirg = 0;
+			int gaps = 0;
 			
 			int ctr;
 			for(ctr = 0; ctr < m_field.cardCount(); ctr++) {
 				if(m_field.cardAt(ctr) == null) {
-					dirg++;
+					gaps++;
 				}
 			}
 			
 			if(m_takes == 0 || m_maxPiecesInThrowin == m_maxPiecesInTurn) {
-				if((placeAt(m_next) as LGMDurakPlace).m_hand.cardCount() <= dirg) {
+				if((placeAt(m_next) as LGMDurakPlace).m_hand.cardCount() <= gaps) {
 					return false;
 				}
 			}
@@ -1464,25 +1464,25 @@ namespace SELSALIO.Game.Durak
 
 		private bool checkBeat()
 		{
-			int[] suitFances = new int[4]{0, 0, 0, 0};
-			int[] indexFances = new int[4]{0, 0, 0, 0};
+			int[] suitOrder = new int[4]{0, 0, 0, 0};
+			int[] weights = new int[4]{0, 0, 0, 0};
 			
 			switch(m_kozyrsuite) {
 			case LGCardSuit.LGCardSuitSpades:
-				suitFances = new int[4]{3, 2, 4, 1};
+				suitOrder = new int[4]{3, 2, 4, 1};
 				break;
 			case LGCardSuit.LGCardSuitDiamonds:
-				suitFances = new int[4]{2, 4, 1, 3};
+				suitOrder = new int[4]{2, 4, 1, 3};
 				break;
 			case LGCardSuit.LGCardSuitClubs:
-				suitFances = new int[4]{4, 1, 3, 2};
+				suitOrder = new int[4]{4, 1, 3, 2};
 				break;
 			case LGCardSuit.LGCardSuitHearts:
-				suitFances = new int[4]{1, 3, 2, 4};
+				suitOrder = new int[4]{1, 3, 2, 4};
 				break;
 			}
 			for(int ctr = 0; ctr < 4; ctr++) {
-				indexFances[suitFances[ctr] - 1] = ctr;
+				weights[suitOrder[ctr] - 1] = ctr;
 			}
 			List<LGMCard> beaten = new List<LGMCard>();
 			List<int> fieldIndex = new List<int>();
@@ -1500,7 +1500,7 @@ namespace SELSALIO.Game.Durak
 			do {
 				cont = false;
 				for(int ctr = 0; ctr < beaten.Count - 1; ctr++) {
-					if(LGMCardHand.compare(beaten[ctr], beaten[ctr + 1], indexFances, (int)m_kozyrsuite)) {
+					if(LGMCardHand.compare(beaten[ctr], beaten[ctr + 1], weights, (int)m_kozyrsuite)) {
 						LGMCard oldCard = beaten[ctr];
 						beaten.RemoveAt(ctr);
 						beaten.Insert(ctr + 1, oldCard);
