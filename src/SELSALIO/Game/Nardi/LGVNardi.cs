@@ -336,8 +336,8 @@ namespace SELSALIO.Game.Nardi
         private void createFirstDiceWindow()
         {
             m_firstDice = modalCreate("game/nardi/LGVNardiFirstDice", true) as LGVNardiFirstDice;
-            ((LGVNardiFirstDice)m_firstDice).m_nardi = m_nardi;
-            ((LGVNardiFirstDice)m_firstDice).show();
+            m_firstDice.m_nardi = m_nardi;
+            m_firstDice.show();
         }
 
         public void firstDiceWindowOfferToThePlace(LGMNardiPlace place)
@@ -346,18 +346,18 @@ namespace SELSALIO.Game.Nardi
 
             if (m_nardi.placeMy() != null)
             {
-                ((LGVNardiFirstDice)m_firstDice).lowPriorityOffer(place);
+                m_firstDice.lowPriorityOffer(place);
             }
             else
             {
                 LGMNardiPlace mPlace = (LGMNardiPlace)placeLeft().m_model;
                 if (place == mPlace)
                 {
-                    ((LGVNardiFirstDice)m_firstDice).highPriorityOffer(place);
+                    m_firstDice.highPriorityOffer(place);
                 }
                 else
                 {
-                    ((LGVNardiFirstDice)m_firstDice).lowPriorityOffer(place);
+                    m_firstDice.lowPriorityOffer(place);
                 }
             }
 
@@ -367,32 +367,32 @@ namespace SELSALIO.Game.Nardi
         {
             if (m_firstDice == null) createFirstDiceWindow();
 
-            ((LGVNardiFirstDice)m_firstDice).highPriorityOffer(place);
+            m_firstDice.highPriorityOffer(place);
         }
 
         public void firstDiceWindowTurn(int value, LGMNardiPlace place, bool retry)
         {
             if (m_nardi.placeMy() != null)
             {
-                ((LGVNardiFirstDice)m_firstDice).lowPriorityTurnWithValue(value, retry, place);
+                m_firstDice.lowPriorityTurnWithValue(value, retry, place);
             }
             else
             {
                 LGMNardiPlace mPlace = (LGMNardiPlace)placeLeft().m_model;
                 if (place == mPlace)
                 {
-                    ((LGVNardiFirstDice)m_firstDice).highPriorityTurnWithValue(value, retry, place);
+                    m_firstDice.highPriorityTurnWithValue(value, retry, place);
                 }
                 else
                 {
-                    ((LGVNardiFirstDice)m_firstDice).lowPriorityTurnWithValue(value, retry, place);
+                    m_firstDice.lowPriorityTurnWithValue(value, retry, place);
                 }
             }
         }
 
         public void firstDiceWindowMyTurn(int value, LGMNardiPlaceMy place, bool retry)
         {
-            ((LGVNardiFirstDice)m_firstDice).highPriorityTurnWithValue(value, retry, place);
+            m_firstDice.highPriorityTurnWithValue(value, retry, place);
         }
 
         public void rollDices(int dices)
