@@ -114,8 +114,7 @@ namespace SELSALIO.Game.Nardi
         }
         protected sealed override LGMGameContext onContextReceive(LGData data)
         {
-            LGMGameContext context = new LGMNardiContext(null, data);
-            return context;
+            return new LGMNardiContext(null, data);
         }
         protected sealed override void onEnterAsWaiter(LGMError error, LGMTable table, LGData data)
         {
