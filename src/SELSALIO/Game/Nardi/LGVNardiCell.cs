@@ -346,8 +346,7 @@ namespace SELSALIO.Game.Nardi
 				}
 			}
 
-			Vector3  vNew=new Vector3(newX,newY,0);
-			return vNew;
+			return new Vector3(newX,newY,0);
 		}
 
 		//ROW
