@@ -36,8 +36,8 @@ namespace SELSALIO.Game.Nardi
             
             LGVGame lGVGame = NGUITools.FindInParents<LGVGame>(content.gameObject);
 			LGVGame[] lGVGameArray = NGUITools.FindActive<LGVGame>();
-            string hierarchymm = NGUITools.GetHierarchy(m_view.gameObject);
-            logMsg("<color=#ffff00><b>" + System.Reflection.MethodBase.GetCurrentMethod().Name + "</b></color> " + GetType().ToString() + " " + hierarchymm + " lGVGame = " + lGVGame + " lGVGameArray = " + lGVGameArray.Length);
+            string hierarchy = NGUITools.GetHierarchy(m_view.gameObject);
+            logMsg("<color=#ffff00><b>" + System.Reflection.MethodBase.GetCurrentMethod().Name + "</b></color> " + GetType().ToString() + " " + hierarchy + " lGVGame = " + lGVGame + " lGVGameArray = " + lGVGameArray.Length);
             return true;
         }
         protected sealed override void onDestroy()
@@ -87,8 +87,8 @@ namespace SELSALIO.Game.Nardi
 
             LGVNardiConvention lGVGameCreate = NGUITools.FindInParents<LGVNardiConvention>(content.gameObject);
 			LGVNardiConvention[] lGVGameCreateArray = NGUITools.FindActive<LGVNardiConvention>();
-            string hierarchymm = NGUITools.GetHierarchy(m_conventionView.gameObject);
-            logMsg("<color=#ffff00><b>" + System.Reflection.MethodBase.GetCurrentMethod().Name + "</b></color> " + GetType().ToString() + " " + hierarchymm + " lGVConvention = " + lGVGameCreate + " lGVConventionArray = " + lGVGameCreateArray.Length);
+            string hierarchy = NGUITools.GetHierarchy(m_conventionView.gameObject);
+            logMsg("<color=#ffff00><b>" + System.Reflection.MethodBase.GetCurrentMethod().Name + "</b></color> " + GetType().ToString() + " " + hierarchy + " lGVConvention = " + lGVGameCreate + " lGVConventionArray = " + lGVGameCreateArray.Length);
             m_conventionView.m_adapter = this;
             m_conventionView.create();
         }
