@@ -412,8 +412,8 @@ namespace SELSALIO.Game.Nardi
                     }
                     foreach (System.Collections.DictionaryEntry path in model.m_board.m_pathesLibrary)
                     {
-                        string object_endData = LGCommon.arrayToString(path.Value as System.Collections.ArrayList, ";");
-                        logMsg("<color=green><b>" + System.Reflection.MethodBase.GetCurrentMethod().Name + " " + GetType().ToString() + "</b></color> begin = " + (int)path.Key + " ends = " + object_endData);
+                        string ends = LGCommon.arrayToString(path.Value as System.Collections.ArrayList, ";");
+                        logMsg("<color=green><b>" + System.Reflection.MethodBase.GetCurrentMethod().Name + " " + GetType().ToString() + "</b></color> begin = " + (int)path.Key + " ends = " + ends);
                     }
 
                     System.Action<object> show = (o) => { model.m_board.activateShashkas(); };
