@@ -110,8 +110,7 @@ namespace SELSALIO.Game.Common.Board
     
     public LGMBoardCell cell(int i)
     {
-        LGMBoardCell cell = m_cells[i] as LGMBoardCell;
-        return cell;
+        return m_cells[i] as LGMBoardCell;
     }
     
     public LGMShashka addShashka(int i, LGMShashka shashka)
@@ -155,8 +154,7 @@ namespace SELSALIO.Game.Common.Board
     public LGMShashka shashka(int i)
     {
         LGMBoardCell boardCell = cell(i);
-        LGMShashka shashka = boardCell.shashka();
-        return shashka;
+        return boardCell.shashka();
     }
 
     public void activateShashkas()
